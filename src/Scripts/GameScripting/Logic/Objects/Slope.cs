@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Slope : Block
+{
+    [Header ("Slope")]
+    public MeshCollider meshCollider;
+}
