@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play {
+
+	/// <summary> Pattern prefabs and Level assets: the game's level data, as the project's prefabs would hold it. </summary>
+	public static partial class Scene {
+
+		static Pattern NewPattern (string name, float length, float endY, int difficulty = 1) {
+			GameObject go = NewPrefab (name);
+			Pattern pattern = go.AddComponent<Pattern> ();
+			pattern.startPoint = New ("StartPoint", go.transform, 3).transform;
+			pattern.endPoint = New ("EndPoint", go.transform, length, endY).transform;
+			pattern.environmentContent = new Pattern.EnvironmentContent ();
+			pattern.VariableDifficultyObjects = new GameObject[0];
+			pattern.VariableHelpfulObjects = new GameObject[0];
+			pattern.difficulty = difficulty;
+			return pattern;
+		}
+
+		/// <summary> A solid block from x0 to x1 with its top at top, and a row of 2-wide platforms on it. </summary>
+		internal static Block Ground (Transform parent, float x0, float x1, float top, float height = 8) {
+			Block block = BlockOf<Block> ("Block", parent, x0, x1, top, height);
+			for (float x = x0 + 1; x < x1; x += 2)
+				Tile<Platform> ("Platform", parent, x, top);
+			return block;
+		}
+
+		internal static T BlockOf<T> (string name, Transform parent, float x0, float x1, float top, float height) where T : Block {
+			GameObject go = New (name, parent, (x0 + x1) / 2, top - height / 2);
+			T block = go.AddComponent<T> ();
+			block.boxCollider = Box (go, new Vector3 (x1 - x0, height, 4), Vector3.zero);
+			block.frontFace = Model ("Front", go.transform, 0, 0, -2);
+			return block;
+		}
+
+		internal static T Tile<T> (string name, Transform parent, float x, float top) where T : Platform {
+			GameObject go = New (name, parent, x, top);
+			T platform = go.AddComponent<T> ();
+			platform.boxCollider = Box (go, new Vector3 (2, 0.5f, 4), new Vector3 (0, -0.25f, 0));
+			platform.anim = go.AddComponent<Animator> ();
+			Model ("Mesh", go.transform);
+			return platform;
+		}
+
+		static T PlatformPrefab<T> (string name) where T : Platform {
+			GameObject go = NewPrefab (name);
+			return Tile<T> (name, go.transform, 0, 0);
+		}
+
+		static PressurePlate PressurePlatePrefab () {
+			return PlatformPrefab<PressurePlate> ("PressurePlate");
+		}
+
+		static CrumblingPlatform CrumblingPlatformPrefab () {
+			CrumblingPlatform platform = PlatformPrefab<CrumblingPlatform> ("CrumblingPlatform");
+			platform.crumbleParticles = New ("Particles", platform.transform).AddComponent<ParticleSystem> ();
+			return platform;
+		}
+
+		static SpikePlatform SpikePlatformPrefab () {
+			SpikePlatform platform = PlatformPrefab<SpikePlatform> ("SpikePlatform");
+			platform.spikeCollider = New ("Spikes", platform.transform, 0, 0.75f).AddComponent<BoxCollider> ();
+			platform.spikeCollider.size = new Vector3 (2, 1.5f, 4);
+			platform.spikeCenter = platform.spikeCollider.transform;
+			platform.modelObject = Model ("SpikeModel", platform.transform).gameObject;
+			platform.rends = new MeshRenderer[] { platform.modelObject.GetComponent<MeshRenderer> () };
+			return platform;
+		}
+
+		static FinishDoor Door (Transform parent, float x, float top) {
+			GameObject go = New ("FinishDoor", parent, x, top);
+			FinishDoor door = go.AddComponent<FinishDoor> ();
+			door.cameraTarget = New ("CameraTarget", go.transform, 0, 3).transform;
+			door.stairsStart = New ("StairsStart", go.transform, 0, 0, 2).transform;
+			door.stairsEnd = New ("StairsEnd", go.transform, 0, 3, 8).transform;
+			door.anim = go.AddComponent<Animator> ();
+			door.baseFilter = Model ("Base", go.transform).GetComponent<MeshFilter> ();
+			door.doorFilter = Model ("Doors", go.transform).GetComponent<MeshFilter> ();
+			door.stepsRenderer = Model ("Steps", go.transform);
+			door.gradientRenderer = Model ("Gradient", go.transform);
+			door.levelText = New ("LevelText", go.transform).AddComponent<Text> ();
+			return door;
+		}
+
+		static Pattern[] BuildPatterns () {
+			List<Pattern> patterns = new List<Pattern> ();
+
+			Pattern start = NewPattern ("Start", 24, 0);
+			Ground (start.transform, 0, 24, 0);
+			patterns.Add (start);
+
+			Pattern stepUp = NewPattern ("StepUp", 24, 4);
+			Ground (stepUp.transform, 0, 12, 0);
+			Ground (stepUp.transform, 12, 24, 4, 12);
+			patterns.Add (stepUp);
+
+			Pattern end = NewPattern ("End", 24, 0);
+			Ground (end.transform, 0, 24, 0);
+			Door (end.transform, 12, 0);
+			patterns.Add (end);
+
+			return patterns.ToArray ();
+		}
+
+		static Level NewLevel (string name, FullEnvironment environment, string[] startPatterns, string endPattern) {
+			Level level = Asset<Level> (name);
+			level.progressionType = Level.ProgressionType.Manual;
+			level.environment = environment;
+			level.startPatterns = startPatterns;
+			level.endPattern = endPattern;
+			return level;
+		}
+
+		static Level[] BuildLevels () {
+			FullEnvironment[] environments = BuildEnvironments ();
+			List<Level> levels = new List<Level> ();
+			levels.Add (NewLevel ("Level 1", environments [0], new string[] { "Start", "StepUp" }, "End"));
+			Level random = NewLevel ("Level 2", environments [1], new string[] { "Start" }, "End");
+			random.progressionType = Level.ProgressionType.Random;
+			random.length = 60;
+			levels.Add (random);
+			return levels.ToArray ();
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace Rennotra.Stuff {
+
+	public enum BrickType { Whole, TwoCorner, BigCorner, SmallCorner, None }
+}

@@ -1,0 +1,3 @@
+/// <summary> Blood effect; only spawned while Var.goreEnabled. </summary>
+public class GoreEffect : GameEffect {
+}

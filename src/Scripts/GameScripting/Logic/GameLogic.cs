@@ -1,0 +1,228 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GameLogic : MonoBehaviour {
+
+	internal GameMode mode = GameMode.None;
+	internal GameOverType gameOverType = GameOverType.None;
+	internal bool cutscene;
+	internal bool reviving;
+	internal float startPosition;
+
+	[Header ("Levels")]
+	public Level[] levels;
+	public Pattern[] patterns;
+	public int deathsBeforeSkipLevel = 3;
+	internal Level currentLevel;
+
+	[Header ("Physics")]
+	public LayerMask solidLayers;
+
+	[Header ("Shop")]
+	public List<SkinTier> skinTiers = new List<SkinTier> ();
+	public Weapon defaultWeapon;
+
+	// Level content
+	internal List<Pawn> pawns = new List<Pawn> ();
+	internal List<Platform> platforms = new List<Platform> ();
+	internal List<Block> blocks = new List<Block> ();
+	internal List<Ledge> ledges = new List<Ledge> ();
+	internal List<Trigger> triggers = new List<Trigger> ();
+	internal List<Enemy> enemies = new List<Enemy> ();
+	internal List<Pattern> levelPatterns = new List<Pattern> ();
+	internal Pattern currentPattern;
+	internal int currentPuzzleAmount;
+	internal TilePiece[] tilePieces = new TilePiece[0];
+	GameObject levelHolder;
+
+	void Awake () {
+		The.gameLogic = this;
+		Var.Load ();
+	}
+
+	void Start () {
+		SwitchMode (GameMode.MainMenu);
+		GotoSpecificLevel (levels [(Var.currentLevel - 1) % levels.Length], true);
+	}
+
+	void FixedUpdate () {
+		if (!The.player)
+			return;
+		foreach (Pattern pattern in levelPatterns)
+			if (pattern && The.player.transform.position.x >= pattern.transform.position.x)
+				currentPattern = pattern;
+	}
+
+	/// <summary> The main menu's play button. </summary>
+	public void Play () {
+		if (mode == GameMode.MainMenu)
+			SwitchMode (GameMode.Gameplay);
+	}
+
+	void SwitchMode (GameMode target) {
+		mode = target;
+		if (target != GameMode.GameOver)
+			gameOverType = GameOverType.None;
+	}
+
+	// ~ ~ ~ ~ ~ LEVEL BUILDING ~ ~ ~ ~ ~
+
+	public Pattern GetPatternByName (string patternName) {
+		foreach (Pattern pattern in patterns)
+			if (pattern.name == patternName)
+				return pattern;
+		return null;
+	}
+
+	public void GotoSpecificLevel (Level level, bool rebuild) {
+		if (level == currentLevel && !rebuild)
+			return;
+		int index = System.Array.IndexOf (levels, level);
+		if (index >= 0 && index != (Var.currentLevel - 1) % levels.Length)
+			Var.currentLevel = index + 1;
+		currentLevel = level;
+		BuildLevel ();
+	}
+
+	public void GotoNextLevel (float delay) {
+		StartCoroutine (NextLevelSequence (delay));
+	}
+
+	IEnumerator NextLevelSequence (float delay) {
+		yield return new WaitForSeconds (delay);
+		Var.currentLevel++;
+		Var.deathsInLevel = 0;
+		Var.Save ();
+		GotoSpecificLevel (levels [(Var.currentLevel - 1) % levels.Length], true);
+		SwitchMode (GameMode.Gameplay);
+	}
+
+	List<Pattern> GetLevelPatterns (Level level, System.Random random) {
+		List<Pattern> result = new List<Pattern> ();
+		float length = 0;
+		foreach (string patternName in level.startPatterns) {
+			result.Add (GetPatternByName (patternName));
+			length += result [result.Count - 1].GetEndPoint (-1).x;
+		}
+		if (level.progressionType == Level.ProgressionType.Random) {
+			List<Pattern> fitting = new List<Pattern> ();
+			foreach (Pattern pattern in patterns)
+				if (pattern.difficulty >= level.minDifficulty && pattern.difficulty <= level.maxDifficulty && pattern.name != level.endPattern && System.Array.IndexOf (level.startPatterns, pattern.name) < 0)
+					fitting.Add (pattern);
+			while (fitting.Count > 0 && length < level.length) {
+				result.Add (fitting [random.Next (fitting.Count)]);
+				length += result [result.Count - 1].GetEndPoint (-1).x;
+			}
+		}
+		result.Add (GetPatternByName (level.endPattern));
+		return result;
+	}
+
+	void BuildLevel () {
+		if (levelHolder) {
+			levelHolder.SetActive (false);
+			Destroy (levelHolder);
+		}
+		if (The.world)
+			The.world.generatedCornerBricks.Clear ();
+		levelPatterns.Clear ();
+		enemies.Clear ();
+		cutscene = false;
+		reviving = false;
+		currentPuzzleAmount = 0;
+		Var.reviveSpawned = false;
+		Var.runsSinceRevivePotion++;
+
+		The.world.SetEnvironment (currentLevel.environment);
+
+		levelHolder = new GameObject ("Level " + Var.currentLevel);
+		System.Random random = new System.Random (Var.currentLevel);
+		Vector3 position = Vector3.zero;
+		foreach (Pattern prefab in GetLevelPatterns (currentLevel, random)) {
+			Pattern pattern = Instantiate (prefab, position, Quaternion.identity);
+			pattern.name = prefab.name;
+			pattern.transform.SetParent (levelHolder.transform);
+			pattern.Generate (random.Next (1, 1000), random.Next (currentLevel.minDifficulty, currentLevel.maxDifficulty + 1));
+			if (pattern.isPuzzle)
+				currentPuzzleAmount++;
+			enemies.AddRange (pattern.enemies);
+			levelPatterns.Add (pattern);
+			position = pattern.endPoint.position;
+		}
+		currentPattern = levelPatterns [0];
+
+		tilePieces = levelHolder.GetComponentsInChildren<TilePiece> (true);
+		foreach (TilePiece piece in tilePieces)
+			piece.Setup ();
+		foreach (TilePiece piece in tilePieces)
+			piece.Generate ();
+		foreach (TilePiece piece in tilePieces)
+			piece.LateGenerate ();
+
+		platforms = new List<Platform> (levelHolder.GetComponentsInChildren<Platform> (true));
+		blocks = new List<Block> (levelHolder.GetComponentsInChildren<Block> (true));
+		ledges = new List<Ledge> (levelHolder.GetComponentsInChildren<Ledge> (true));
+		triggers = new List<Trigger> (levelHolder.GetComponentsInChildren<Trigger> (true));
+
+		SpawnPlayer (currentPattern);
+	}
+
+	void SpawnPlayer (Pattern pattern) {
+		The.player.SnapToPosition (pattern.startPoint ? pattern.startPoint.position : pattern.transform.position);
+		The.player.Revive ();
+	}
+
+	// ~ ~ ~ ~ ~ GAME OVER ~ ~ ~ ~ ~
+
+	public void GameOver (GameOverType type) {
+		if (mode == GameMode.GameOver)
+			return;
+		SwitchMode (GameMode.GameOver);
+		gameOverType = type;
+		switch (type) {
+		case GameOverType.Win:
+			Var.deathsInLevel = 0;
+			GotoNextLevel (3.0f);
+			break;
+		case GameOverType.Death:
+			Var.deathsInLevel++;
+			Var.Save ();
+			StartCoroutine (OpenReviveScreen ());
+			break;
+		}
+	}
+
+	IEnumerator OpenReviveScreen () {
+		reviving = true;
+		yield return new WaitForSeconds (1.0f);
+		The.gameUI.reviveScreen.type = Var.deathsInLevel >= deathsBeforeSkipLevel ? ReviveScreen.Type.SkipLevel : ReviveScreen.Type.Revive;
+		The.gameUI.reviveScreen.Open ();
+	}
+
+	/// <summary> Brings the player back on the current pattern. </summary>
+	public void Revive () {
+		SwitchMode (GameMode.Gameplay);
+		reviving = false;
+		SpawnPlayer (currentPattern);
+	}
+
+	/// <summary> Restarts the level from its start. </summary>
+	public void CancelRevive () {
+		foreach (TilePiece piece in tilePieces)
+			if (piece)
+				piece.Restart ();
+		currentPattern = levelPatterns [0];
+		Revive ();
+	}
+
+	public void TakeScore (int amount, bool save) {
+		Var.score -= amount;
+		if (save)
+			Var.Save ();
+	}
+
+	public static bool IsConnectedToInternet () {
+		return Application.internetReachability != NetworkReachability.NotReachable;
+	}
+}

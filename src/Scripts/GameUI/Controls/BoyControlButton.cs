@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BoyControlButton : MonoBehaviour {
+
+	public enum Type {
+		Left,
+		Right,
+		Jump,
+		Attack,
+		Pause
+	}
+
+	public Type type;
+}

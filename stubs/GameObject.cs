@@ -1,0 +1,336 @@
+// Stand-in for the Unity engine (GameObject, Component, Behaviour, MonoBehaviour, Transform); not Unity's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+
+	public enum Space { World, Self }
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed class GameObject : Object {
+		[NonSerialized] internal List<Component> components = new List<Component> ();
+		[NonSerialized] internal Transform m_transform;
+		[NonSerialized] internal bool prefab, live;
+		bool active = true;
+		public string tag = "Untagged";
+		public int layer;
+		public bool isStatic;
+
+		public GameObject () : this ("New Game Object") { }
+		public GameObject (string name) : this (name, false, typeof (Transform)) {
+			live = true;
+		}
+		public GameObject (string name, params Type[] components) : this (name, false, Array.IndexOf (components, typeof (RectTransform)) >= 0 ? typeof (RectTransform) : typeof (Transform)) {
+			live = true;
+			foreach (var t in components)
+				if (t != typeof (RectTransform) && t != typeof (Transform))
+					AddComponent (t);
+		}
+		internal GameObject (string name, bool prefab, Type transformType) {
+			m_name = name;
+			this.prefab = prefab;
+			m_transform = (Transform) Host.Attach (this, transformType);
+			Host.gameObjects.Add (this);
+		}
+
+		public Transform transform => m_transform;
+		public GameObject gameObject => this;
+		public bool activeSelf => active;
+		public bool activeInHierarchy {
+			get {
+				var p = m_transform.m_parent;
+				return active && (ReferenceEquals (p, null) || p.go.activeInHierarchy);
+			}
+		}
+		internal bool IsAsset () {
+			for (var t = m_transform; !ReferenceEquals (t, null); t = t.m_parent)
+				if (t.go.prefab)
+					return true;
+			return false;
+		}
+		public void SetActive (bool value) {
+			if (active == value)
+				return;
+			active = value;
+			Host.Refresh (this);
+		}
+		public bool CompareTag (string tag) => this.tag == tag;
+
+		public T AddComponent<T> () where T : Component => (T) AddComponent (typeof (T));
+		public Component AddComponent (Type type) {
+			var c = Host.Attach (this, type);
+			if (live)
+				Host.Enable (c);
+			return c;
+		}
+
+		public T GetComponent<T> () {
+			foreach (var c in components)
+				if (c is T t)
+					return t;
+			return default (T);
+		}
+		public Component GetComponent (Type type) {
+			foreach (var c in components)
+				if (type.IsInstanceOfType (c))
+					return c;
+			return null;
+		}
+		public T[] GetComponents<T> () {
+			var list = new List<T> ();
+			foreach (var c in components)
+				if (c is T t)
+					list.Add (t);
+			return list.ToArray ();
+		}
+		public T GetComponentInChildren<T> (bool includeInactive = false) {
+			var list = GetComponentsInChildren<T> (includeInactive);
+			return list.Length > 0 ? list [0] : default (T);
+		}
+		public T[] GetComponentsInChildren<T> (bool includeInactive = false) {
+			var list = new List<T> ();
+			if (includeInactive || activeInHierarchy)
+				Collect (list, includeInactive);
+			return list.ToArray ();
+		}
+		void Collect<T> (List<T> list, bool includeInactive) {
+			foreach (var c in components)
+				if (c is T t)
+					list.Add (t);
+			foreach (var child in m_transform.children)
+				if (includeInactive || child.go.active)
+					child.go.Collect (list, includeInactive);
+		}
+		public T GetComponentInParent<T> () {
+			for (var t = m_transform; !ReferenceEquals (t, null); t = t.m_parent) {
+				var c = t.go.GetComponent<T> ();
+				if (c != null)
+					return c;
+			}
+			return default (T);
+		}
+		public T[] GetComponentsInParent<T> (bool includeInactive = false) {
+			var list = new List<T> ();
+			for (var t = m_transform; !ReferenceEquals (t, null); t = t.m_parent)
+				if (includeInactive || t.go.activeInHierarchy)
+					list.AddRange (t.go.GetComponents<T> ());
+			return list.ToArray ();
+		}
+
+		public void SendMessage (string methodName) { Host.SendMessage (this, methodName, null); }
+		public void SendMessage (string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Host.SendMessage (this, methodName, value); }
+
+		public static GameObject Find (string name) {
+			foreach (var g in Host.gameObjects)
+				if (g.live && g.m_name == name)
+					return g;
+			return null;
+		}
+		public static GameObject FindWithTag (string tag) {
+			var all = FindGameObjectsWithTag (tag);
+			return all.Length > 0 ? all [0] : null;
+		}
+		public static GameObject FindGameObjectWithTag (string tag) => FindWithTag (tag);
+		public static GameObject[] FindGameObjectsWithTag (string tag) => Host.gameObjects.FindAll (g => g.live && g.tag == tag).ToArray ();
+	}
+
+	public class Component : Object {
+		[NonSerialized] internal GameObject go;
+		public GameObject gameObject => go;
+		public Transform transform => go.m_transform;
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public bool CompareTag (string tag) => go.tag == tag;
+		public T GetComponent<T> () => go.GetComponent<T> ();
+		public Component GetComponent (Type type) => go.GetComponent (type);
+		public T[] GetComponents<T> () => go.GetComponents<T> ();
+		public T GetComponentInChildren<T> (bool includeInactive = false) => go.GetComponentInChildren<T> (includeInactive);
+		public T[] GetComponentsInChildren<T> (bool includeInactive = false) => go.GetComponentsInChildren<T> (includeInactive);
+		public T GetComponentInParent<T> () => go.GetComponentInParent<T> ();
+		public T[] GetComponentsInParent<T> (bool includeInactive = false) => go.GetComponentsInParent<T> (includeInactive);
+		public void SendMessage (string methodName) { go.SendMessage (methodName); }
+		public void SendMessage (string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage (methodName, value); }
+		internal virtual void OnHostEnable () { }
+		internal virtual void OnHostDisable () { }
+	}
+
+	public class Behaviour : Component {
+		bool m_Enabled = true;
+		public bool enabled {
+			get { return m_Enabled; }
+			set {
+				if (m_Enabled == value)
+					return;
+				m_Enabled = value;
+				if (go.live) {
+					if (value)
+						Host.Enable (this);
+					else
+						Host.Disable (this, false);
+				}
+			}
+		}
+		public bool isActiveAndEnabled => m_Enabled && go.live;
+	}
+
+	public class MonoBehaviour : Behaviour {
+		[NonSerialized] internal bool awoken, on, started;
+
+		public Coroutine StartCoroutine (IEnumerator routine) => Host.StartCoroutine (this, routine);
+		public Coroutine StartCoroutine (string methodName) {
+			var m = Host.FindMethod (GetType (), methodName, 0);
+			return m == null ? null : StartCoroutine ((IEnumerator) m.Invoke (this, null));
+		}
+		public void StopCoroutine (Coroutine routine) { Host.StopCoroutines (this, routine, null); }
+		public void StopCoroutine (IEnumerator routine) { Host.StopCoroutines (this, null, routine); }
+		public void StopAllCoroutines () { Host.StopCoroutines (this, null, null); }
+
+		public void Invoke (string methodName, float time) { InvokeRepeating (methodName, time, 0); }
+		public void InvokeRepeating (string methodName, float time, float repeatRate) {
+			var co = StartCoroutine (Host.InvokeRoutine (this, methodName, time, repeatRate));
+			if (co != null)
+				co.invoke = methodName;
+		}
+		public void CancelInvoke () { Host.CancelInvoke (this, null); }
+		public void CancelInvoke (string methodName) { Host.CancelInvoke (this, methodName); }
+		public bool IsInvoking (string methodName) => Host.coroutines.Exists (c => c.owner == this && !c.done && c.invoke == methodName);
+
+		public static void print (object message) { }
+	}
+
+	public class Transform : Component, IEnumerable {
+		Vector3 m_LocalPosition;
+		Quaternion m_LocalRotation = Quaternion.identity;
+		Vector3 m_LocalScale = Vector3.one;
+		[NonSerialized] internal Transform m_parent;
+		[NonSerialized] internal List<Transform> children = new List<Transform> ();
+
+		bool HasParent => !ReferenceEquals (m_parent, null);
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value.normalized; } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler (value); } }
+		public Vector3 position {
+			get { return HasParent ? m_parent.TransformPoint (m_LocalPosition) : m_LocalPosition; }
+			set { m_LocalPosition = HasParent ? m_parent.InverseTransformPoint (value) : value; }
+		}
+		public Quaternion rotation {
+			get { return HasParent ? m_parent.rotation * m_LocalRotation : m_LocalRotation; }
+			set { localRotation = HasParent ? Quaternion.Inverse (m_parent.rotation) * value : value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
+		public Vector3 lossyScale => HasParent ? Vector3.Scale (m_parent.lossyScale, m_LocalScale) : m_LocalScale;
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation (Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation (Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation (value); } }
+
+		static Vector3 Divide (Vector3 v, Vector3 s) => new Vector3 (s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
+		public Vector3 TransformPoint (Vector3 p) {
+			Vector3 r = m_LocalPosition + m_LocalRotation * Vector3.Scale (m_LocalScale, p);
+			return HasParent ? m_parent.TransformPoint (r) : r;
+		}
+		public Vector3 InverseTransformPoint (Vector3 p) {
+			if (HasParent)
+				p = m_parent.InverseTransformPoint (p);
+			return Divide (Quaternion.Inverse (m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
+		}
+		public Vector3 TransformVector (Vector3 v) {
+			Vector3 r = m_LocalRotation * Vector3.Scale (m_LocalScale, v);
+			return HasParent ? m_parent.TransformVector (r) : r;
+		}
+		public Vector3 InverseTransformVector (Vector3 v) {
+			if (HasParent)
+				v = m_parent.InverseTransformVector (v);
+			return Divide (Quaternion.Inverse (m_LocalRotation) * v, m_LocalScale);
+		}
+		public Vector3 TransformDirection (Vector3 d) => rotation * d;
+		public Vector3 InverseTransformDirection (Vector3 d) => Quaternion.Inverse (rotation) * d;
+
+		public void Translate (Vector3 translation, Space relativeTo = Space.Self) {
+			position += relativeTo == Space.Self ? TransformDirection (translation) : translation;
+		}
+		public void Translate (float x, float y, float z, Space relativeTo = Space.Self) { Translate (new Vector3 (x, y, z), relativeTo); }
+		public void Rotate (Vector3 eulers, Space relativeTo = Space.Self) {
+			var q = Quaternion.Euler (eulers);
+			if (relativeTo == Space.Self)
+				localRotation = m_LocalRotation * q;
+			else
+				rotation = q * rotation;
+		}
+		public void Rotate (float x, float y, float z, Space relativeTo = Space.Self) { Rotate (new Vector3 (x, y, z), relativeTo); }
+		public void LookAt (Vector3 worldPosition) { LookAt (worldPosition, Vector3.up); }
+		public void LookAt (Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation (worldPosition - position, worldUp); }
+		public void LookAt (Transform target) { LookAt (target.position, Vector3.up); }
+
+		public Transform parent { get { return m_parent; } set { SetParent (value, true); } }
+		public void SetParent (Transform parent) { SetParent (parent, true); }
+		public void SetParent (Transform parent, bool worldPositionStays) {
+			if (ReferenceEquals (parent, null) || parent.destroyed)
+				parent = null;
+			if (parent != null && parent.IsChildOf (this))
+				return;
+			Vector3 p = position, s = lossyScale;
+			Quaternion r = rotation;
+			if (HasParent)
+				m_parent.children.Remove (this);
+			m_parent = parent;
+			if (parent != null)
+				parent.children.Add (this);
+			if (worldPositionStays) {
+				position = p;
+				rotation = r;
+				m_LocalScale = parent != null ? Divide (s, parent.lossyScale) : s;
+			}
+			Host.Refresh (go);
+		}
+		public Transform root => HasParent ? m_parent.root : this;
+		public int childCount => children.Count;
+		public Transform GetChild (int index) => children [index];
+		public bool IsChildOf (Transform parent) {
+			for (var t = this; !ReferenceEquals (t, null); t = t.m_parent)
+				if (ReferenceEquals (t, parent))
+					return true;
+			return false;
+		}
+		public Transform Find (string n) {
+			Transform t = this;
+			foreach (var part in n.Split ('/')) {
+				t = t.children.Find (c => c.go.m_name == part);
+				if (t == null)
+					return null;
+			}
+			return t;
+		}
+		public void DetachChildren () {
+			foreach (var c in children.ToArray ())
+				c.SetParent (null);
+		}
+		public int GetSiblingIndex () => HasParent ? m_parent.children.IndexOf (this) : 0;
+		public void SetSiblingIndex (int index) {
+			if (!HasParent)
+				return;
+			var list = m_parent.children;
+			list.Remove (this);
+			list.Insert (Mathf.Clamp (index, 0, list.Count), this);
+		}
+		public void SetAsFirstSibling () { SetSiblingIndex (0); }
+		public void SetAsLastSibling () { SetSiblingIndex (int.MaxValue); }
+		public IEnumerator GetEnumerator () {
+			for (int i = 0; i < children.Count; i++)
+				yield return children [i];
+		}
+	}
+
+	public class RectTransform : Transform {
+		public Vector2 sizeDelta { get; set; }
+		public Vector2 anchorMin { get; set; } = new Vector2 (0.5f, 0.5f);
+		public Vector2 anchorMax { get; set; } = new Vector2 (0.5f, 0.5f);
+		public Vector2 pivot { get; set; } = new Vector2 (0.5f, 0.5f);
+		public Vector2 anchoredPosition {
+			get { return localPosition; }
+			set { localPosition = new Vector3 (value.x, value.y, localPosition.z); }
+		}
+		public Rect rect => new Rect (-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+	}
+}

@@ -1,0 +1,172 @@
+// Stand-in for the Unity engine (colliders, raycasts against box colliders, a falling Rigidbody); not Unity's code.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+
+	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+	public class Collider : Component {
+		bool m_Enabled = true;
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool isTrigger { get; set; }
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody> ();
+		public virtual Bounds bounds => new Bounds (transform.position, Vector3.zero);
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+		// World AABB of the oriented box.
+		public override Bounds bounds {
+			get {
+				Vector3 e = size * 0.5f;
+				var b = new Bounds (transform.TransformPoint (center), Vector3.zero);
+				for (int i = 0; i < 8; i++)
+					b.Encapsulate (transform.TransformPoint (center + new Vector3 ((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+				return b;
+			}
+		}
+	}
+
+	public class SphereCollider : Collider {
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+	}
+
+	public class CapsuleCollider : Collider {
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2;
+		public int direction { get; set; } = 1;
+	}
+
+	public class MeshCollider : Collider {
+		public Mesh sharedMesh { get; set; }
+		public bool convex { get; set; }
+	}
+
+	public struct RaycastHit {
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; internal set; }
+		public Transform transform => collider != null ? collider.transform : null;
+		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+	}
+
+	// Not kinematic: each physics step velocity += gravity * dt (if useGravity), position += velocity * dt. No collisions.
+	public class Rigidbody : Component {
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public bool isKinematic { get; set; }
+		public bool useGravity { get; set; } = true;
+		public float mass { get; set; } = 1;
+		public float drag { get; set; }
+		public float angularDrag { get; set; } = 0.05f;
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void MovePosition (Vector3 position) { transform.position = position; }
+		public void MoveRotation (Quaternion rotation) { transform.rotation = rotation; }
+		public void AddForce (Vector3 force, ForceMode mode = ForceMode.Force) {
+			if (isKinematic)
+				return;
+			if (mode == ForceMode.Force || mode == ForceMode.Impulse)
+				force /= mass;
+			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
+		}
+		public void AddTorque (Vector3 torque, ForceMode mode = ForceMode.Force) { }
+		internal void Step (float dt) {
+			if (isKinematic)
+				return;
+			if (useGravity)
+				velocity += Physics.gravity * dt;
+			velocity *= Mathf.Clamp01 (1 - drag * dt);
+			transform.position += velocity * dt;
+		}
+	}
+
+	public static class Physics {
+		public const int IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+		public static Vector3 gravity { get; set; } = new Vector3 (0, -9.81f, 0);
+		public static bool queriesHitTriggers { get; set; } = true;
+
+		public static bool Raycast (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
+			return Raycast (origin, direction, out RaycastHit hit, maxDistance, layerMask, queryTriggerInteraction);
+		}
+		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
+			var hits = Cast (origin, direction, maxDistance, layerMask, queryTriggerInteraction);
+			hitInfo = hits.Count > 0 ? hits [0] : default (RaycastHit);
+			return hits.Count > 0;
+		}
+		public static bool Raycast (Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
+			return Raycast (ray.origin, ray.direction, out RaycastHit hit, maxDistance, layerMask, queryTriggerInteraction);
+		}
+		public static bool Raycast (Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
+			return Raycast (ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+		}
+		public static RaycastHit[] RaycastAll (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
+			return Cast (origin, direction, maxDistance, layerMask, queryTriggerInteraction).ToArray ();
+		}
+		public static RaycastHit[] RaycastAll (Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
+			return RaycastAll (ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+		}
+
+		// Hits on enabled box colliders of live active objects in the mask, nearest first.
+		// As in Unity, a box that contains the ray's origin is not hit.
+		static List<RaycastHit> Cast (Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q) {
+			var hits = new List<RaycastHit> ();
+			Vector3 d = direction.normalized;
+			if (d == Vector3.zero)
+				return hits;
+			bool triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+			foreach (var c in Host.specials)
+				if (c is BoxCollider b && !b.destroyed && b.enabled && b.go.live && (layerMask & (1 << b.go.layer)) != 0 && (triggers || !b.isTrigger)
+					&& Hit (b, origin, d, maxDistance, out RaycastHit h))
+					hits.Add (h);
+			hits.Sort ((x, y) => x.distance.CompareTo (y.distance));
+			return hits;
+		}
+
+		static bool Hit (BoxCollider b, Vector3 origin, Vector3 d, float maxDistance, out RaycastHit hit) {
+			hit = default (RaycastHit);
+			Transform t = b.transform;
+			Vector3 o = t.InverseTransformPoint (origin), v = t.InverseTransformPoint (origin + d) - o;
+			Vector3 lo = b.center - b.size * 0.5f, hi = b.center + b.size * 0.5f;
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			int axis = 0;
+			for (int i = 0; i < 3; i++) {
+				if (Math.Abs (v [i]) < 1e-9f) {
+					if (o [i] < lo [i] || o [i] > hi [i])
+						return false;
+					continue;
+				}
+				float a = (lo [i] - o [i]) / v [i], c = (hi [i] - o [i]) / v [i];
+				if (a > c) {
+					float s = a;
+					a = c;
+					c = s;
+				}
+				if (a > near) {
+					near = a;
+					axis = i;
+				}
+				far = Math.Min (far, c);
+			}
+			if (near > far || near < 0 || near > maxDistance)
+				return false;
+			var n = Vector3.zero;
+			n [axis] = v [axis] > 0 ? -1 : 1;
+			hit = new RaycastHit { point = origin + d * near, distance = near, normal = t.TransformVector (n).normalized, collider = b };
+			return true;
+		}
+	}
+
+	public static class Physics2D {
+		public static Vector2 gravity { get; set; } = new Vector2 (0, -9.81f);
+	}
+}

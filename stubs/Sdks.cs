@@ -1,0 +1,65 @@
+// Stand-in for the game's SDKs (Heyzap ads, GameAnalytics, Unity Analytics standard events, iOS taptic feedback); not the vendors' code.
+using System.Collections.Generic;
+
+namespace Heyzap {
+
+	// No ad network here: an ad is available only after a test's own MakeAvailableForTest ().
+	public class HZIncentivizedAd {
+		public delegate void AdDisplayListener (string state, string tag);
+		internal static int available;
+		static AdDisplayListener listener;
+
+		public static void Fetch () { }
+		public static void Fetch (string tag) { }
+		public static bool IsAvailable () => available > 0;
+		public static bool IsAvailable (string tag) => available > 0;
+		public static void SetDisplayListener (AdDisplayListener listener) { HZIncentivizedAd.listener = listener; }
+		public static void Show () {
+			if (available <= 0) {
+				listener?.Invoke ("failed", "default");
+				return;
+			}
+			available--;
+			listener?.Invoke ("show", "default");
+			listener?.Invoke ("incentivized_result_complete", "default");
+			listener?.Invoke ("hide", "default");
+		}
+		public static void MakeAvailableForTest () { available++; }
+	}
+}
+
+namespace GameAnalyticsSDK {
+
+	public enum GAProgressionStatus { Undefined = 0, Start = 1, Complete = 2, Fail = 3 }
+
+	public class GameAnalytics {
+		public static void Initialize () { }
+		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01) { }
+		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01, string progression02) { }
+		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01, string progression02, string progression03) { }
+		public static void NewDesignEvent (string eventName) { }
+		public static void NewDesignEvent (string eventName, float eventValue) { }
+	}
+}
+
+namespace UnityEngine.Analytics {
+
+	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+
+	public static class AnalyticsEvent {
+		public static AnalyticsResult AdComplete (bool rewarded, string network = null, string placementId = null, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+		public static AnalyticsResult AdOffer (bool rewarded, string network = null, string placementId = null, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+		public static AnalyticsResult LevelSkip (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+		public static AnalyticsResult LevelStart (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+		public static AnalyticsResult LevelComplete (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+		public static AnalyticsResult LevelFail (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+		public static AnalyticsResult Custom (string eventName, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
+	}
+}
+
+public class IosTapticFeedback {
+	public enum NotificationFeedback { Success, Warning, Error }
+	public enum ImpactFeedback { Light, Medium, Heavy }
+	public static void Notification (NotificationFeedback type) { }
+	public static void Impact (ImpactFeedback type) { }
+}
