@@ -21,7 +21,7 @@ namespace Play {
 
 		/// <summary> A solid block from x0 to x1 with its top at top, and a row of 2-wide platforms on it. </summary>
 		internal static Block Ground (Transform parent, float x0, float x1, float top, float height = 8) {
-			Block block = BlockOf<Block> ("Block", parent, x0, x1, top, height);
+			Block block = BlockOf<Block> ("Block", parent, x0, x1, top - 0.4f, height);
 			for (float x = x0 + 1; x < x1; x += 2)
 				Tile<Platform> ("Platform", parent, x, top);
 			return block;
@@ -38,7 +38,7 @@ namespace Play {
 		internal static T Tile<T> (string name, Transform parent, float x, float top) where T : Platform {
 			GameObject go = New (name, parent, x, top);
 			T platform = go.AddComponent<T> ();
-			platform.boxCollider = Box (go, new Vector3 (2, 0.5f, 4), new Vector3 (0, -0.25f, 0));
+			platform.boxCollider = Box (go, new Vector3 (2, 1, 4), new Vector3 (0, -0.5f, 0));
 			platform.anim = go.AddComponent<Animator> ();
 			Model ("Mesh", go.transform);
 			return platform;

@@ -92,7 +92,7 @@ namespace Play {
 			Watch ("potions", Var.revivePotionCount.ToString ());
 			Watch ("revive screen", The.gameUI.reviveScreen.gameObject.activeSelf ? "open " + The.gameUI.reviveScreen.type : "closed");
 			Watch ("shop", The.gameUI.shopMenu.gameObject.activeSelf ? "open " + The.gameUI.shopMenu.currentPage : "closed");
-			Watch ("door", The.finishDoor && The.finishDoor.anim.currentState == "Open" ? "open" : "closed");
+			Watch ("door", The.finishDoor && The.finishDoor.anim.GetBool ("Open") ? "open" : "closed");
 			Watch ("cutscene", The.gameLogic.cutscene.ToString ());
 			if (Time.time + 0.0001f >= nextReport) {
 				nextReport += 0.5f;

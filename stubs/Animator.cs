@@ -4,11 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public struct AnimatorStateInfo {
-		internal string state;
-		public bool IsName (string name) => name == state;
-	}
-
 	public class Animator : Behaviour {
 		[Serializable]
 		class AnimationEvent {
@@ -24,14 +19,11 @@ namespace UnityEngine {
 
 		Dictionary<string, bool> bools = new Dictionary<string, bool> ();
 		Dictionary<string, float> floats = new Dictionary<string, float> ();
-		Dictionary<string, int> ints = new Dictionary<string, int> ();
 		Dictionary<string, bool> triggers = new Dictionary<string, bool> ();
 		List<AnimationEvent> events = new List<AnimationEvent> ();
 		[NonSerialized] List<Pending> pending = new List<Pending> ();
 
 		public float speed { get; set; } = 1;
-		public bool applyRootMotion { get; set; }
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public string currentState { get; private set; } = "";
 
 		public void SetBool (string name, bool value) {
@@ -42,10 +34,8 @@ namespace UnityEngine {
 		}
 		public bool GetBool (string name) => bools.TryGetValue (name, out var b) ? b : triggers.ContainsKey (name);
 		public void SetFloat (string name, float value) { floats [name] = value; }
-		public void SetFloat (string name, float value, float dampTime, float deltaTime) { floats [name] = value; }
 		public float GetFloat (string name) => floats.TryGetValue (name, out var f) ? f : 0;
-		public void SetInteger (string name, int value) { ints [name] = value; }
-		public int GetInteger (string name) => ints.TryGetValue (name, out var i) ? i : 0;
+		// With no state machine to take them, triggers stay set until reset, as an unused trigger does in Unity.
 		public void SetTrigger (string name) {
 			triggers [name] = true;
 			Fire (name, 0);
@@ -66,10 +56,8 @@ namespace UnityEngine {
 		public void Rebind () {
 			bools.Clear ();
 			floats.Clear ();
-			ints.Clear ();
 			triggers.Clear ();
 		}
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layerIndex) => new AnimatorStateInfo { state = currentState };
 
 		// Host side: when key fires (SetTrigger (key), SetBool (key, true) from false, Play/CrossFade into state key),
 		// after delay seconds of animation time call method on the object's MonoBehaviours; with repeat > 0 again every
@@ -79,6 +67,8 @@ namespace UnityEngine {
 		}
 
 		void Fire (string key, int kind) {
+			if (!go.live)
+				return;
 			foreach (var ev in events)
 				if (ev.key == key) {
 					pending.RemoveAll (p => p.ev == ev);
@@ -103,15 +93,16 @@ namespace UnityEngine {
 					p.due += p.ev.repeat;
 				else
 					pending.Remove (p);
-				Host.SendMessage (go, p.ev.method, null);
+				Host.SendMessage (go, p.ev.method);
 				if (!go.live || destroyed)
 					break;
 			}
-			triggers.Clear ();
 		}
+		// As in Unity, an animator that is switched off starts again from its defaults.
 		internal override void OnHostDisable () {
 			pending.Clear ();
-			triggers.Clear ();
+			Rebind ();
+			currentState = "";
 		}
 	}
 }

@@ -5,17 +5,9 @@ namespace UnityEngine {
 
 	public class Camera : Behaviour {
 		public float fieldOfView { get; set; } = 60;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; }
 		public Vector2 lensShift { get; set; }
 		public float aspect => (float) Screen.width / Screen.height;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		// First enabled camera on an active object tagged "MainCamera".
 		public static Camera main {
@@ -27,45 +19,23 @@ namespace UnityEngine {
 			}
 		}
 
-		// Camera-space point (x right, y up, z forward) at depth 1 for a screen point; the lens shift moves
-		// the projection centre by lensShift times the viewport size.
-		Vector3 ViewPoint (Vector3 p) {
-			float nx = p.x / Screen.width * 2 - 1 + 2 * lensShift.x, ny = p.y / Screen.height * 2 - 1 + 2 * lensShift.y;
-			if (orthographic)
-				return new Vector3 (nx * orthographicSize * aspect, ny * orthographicSize, 1);
-			float tan = Mathf.Tan (fieldOfView * 0.5f * Mathf.Deg2Rad);
-			return new Vector3 (nx * tan * aspect, ny * tan, 1);
-		}
+		// The lens shift moves the projection centre by lensShift times the viewport size.
 		public Ray ScreenPointToRay (Vector3 position) {
-			Vector3 v = ViewPoint (position);
-			if (orthographic)
-				return new Ray (transform.position + transform.rotation * new Vector3 (v.x, v.y, 0), transform.forward);
-			return new Ray (transform.position, transform.rotation * v);
-		}
-		public Vector3 ScreenToWorldPoint (Vector3 position) {
-			Vector3 v = ViewPoint (position);
-			return transform.position + transform.rotation * (orthographic ? new Vector3 (v.x, v.y, position.z) : v * position.z);
-		}
-		public Vector3 WorldToScreenPoint (Vector3 position) {
-			Vector3 l = Quaternion.Inverse (transform.rotation) * (position - transform.position);
 			float tan = Mathf.Tan (fieldOfView * 0.5f * Mathf.Deg2Rad);
-			float nx = orthographic ? l.x / (orthographicSize * aspect) : l.x / (l.z * tan * aspect);
-			float ny = orthographic ? l.y / orthographicSize : l.y / (l.z * tan);
-			return new Vector3 ((nx - 2 * lensShift.x + 1) * 0.5f * Screen.width, (ny - 2 * lensShift.y + 1) * 0.5f * Screen.height, l.z);
+			float x = position.x / Screen.width * 2 - 1 + 2 * lensShift.x, y = position.y / Screen.height * 2 - 1 + 2 * lensShift.y;
+			return new Ray (transform.position, transform.rotation * new Vector3 (x * tan * aspect, y * tan, 1));
 		}
 	}
 
 	public class Light : Behaviour {
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1;
-		public float range { get; set; } = 10;
 	}
 
 	public class Renderer : Component {
 		bool m_Enabled = true;
 		[NonSerialized] bool instanced;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public int sortingOrder { get; set; }
 		public Material[] sharedMaterials { get; set; } = new Material[1];
 		public Material sharedMaterial {
 			get { return sharedMaterials.Length > 0 ? sharedMaterials [0] : null; }
@@ -104,14 +74,6 @@ namespace UnityEngine {
 
 	public class TrailRenderer : Renderer {
 		public bool emitting { get; set; } = true;
-		public float time { get; set; } = 5;
-		public void Clear () { }
-	}
-
-	public class SpriteRenderer : Renderer {
-		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
 	}
 
 	public class Cloth : Component {
@@ -121,7 +83,6 @@ namespace UnityEngine {
 
 	public class MeshFilter : Component {
 		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh ()); } set { sharedMesh = value; } }
 	}
 
 	public class AudioSource : Behaviour {
@@ -130,7 +91,6 @@ namespace UnityEngine {
 		public float volume { get; set; } = 1;
 		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float spatialBlend { get; set; }
 		public float minDistance { get; set; } = 1;
@@ -140,9 +100,7 @@ namespace UnityEngine {
 			&& (loop || Host.unscaledTime - startedAt < clip.length / Math.Max (0.01f, Math.Abs (pitch)));
 		public void Play () { startedAt = Host.unscaledTime; }
 		public void Stop () { startedAt = -1; }
-		public void Pause () { startedAt = -1; }
 		public void PlayOneShot (AudioClip clip, float volumeScale = 1f) { }
-		public static void PlayClipAtPoint (AudioClip clip, Vector3 position, float volume = 1f) { }
 		internal override void OnHostEnable () {
 			if (playOnAwake && clip != null)
 				Play ();
@@ -150,17 +108,12 @@ namespace UnityEngine {
 		internal override void OnHostDisable () { Stop (); }
 	}
 
-	public class AudioListener : Behaviour {
-		public static float volume { get; set; } = 1;
-		public static bool pause { get; set; }
-	}
-
 	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
 	public class ParticleSystem : Component {
 		[NonSerialized] double startedAt = -1;
-		float duration = 5, lifetimeMin = 5, lifetimeMax = 5, speed = 5, size = 1, rate = 10, shapeRadius = 1;
-		bool loop = true, playOnAwake = true, emissionEnabled = true, shapeEnabled = true, velocityEnabled;
+		float duration = 5, lifetimeMin = 5, lifetimeMax = 5, shapeRadius = 1;
+		bool loop = true, playOnAwake = true, shapeEnabled = true, velocityEnabled;
 		Vector3 shapeScale = Vector3.one;
 		Color startColor = Color.white;
 		MinMaxCurve velocityX, velocityY, velocityZ;
@@ -168,8 +121,6 @@ namespace UnityEngine {
 		// Playing from Play until duration plus particle lifetime have passed (game time), or for ever when looping.
 		public bool isPlaying => startedAt >= 0 && go.live && (loop || Host.time - startedAt < duration + lifetimeMax);
 		public bool isStopped => !isPlaying;
-		public bool isEmitting => isPlaying;
-		public int particleCount => isPlaying ? 1 : 0;
 		public void Play (bool withChildren = true) {
 			foreach (var p in Family (withChildren))
 				p.startedAt = Host.time;
@@ -178,8 +129,6 @@ namespace UnityEngine {
 			foreach (var p in Family (withChildren))
 				p.startedAt = -1;
 		}
-		public void Clear (bool withChildren = true) { }
-		public void Emit (int count) { }
 		ParticleSystem[] Family (bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem> (true) : new[] { this };
 		internal override void OnHostEnable () {
 			if (playOnAwake)
@@ -189,7 +138,6 @@ namespace UnityEngine {
 
 		public MainModule main => new MainModule { ps = this };
 		public ShapeModule shape => new ShapeModule { ps = this };
-		public EmissionModule emission => new EmissionModule { ps = this };
 		public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule { ps = this };
 
 		public struct MinMaxCurve {
@@ -215,19 +163,12 @@ namespace UnityEngine {
 				set { ps.lifetimeMin = value.constantMin; ps.lifetimeMax = value.constantMax; }
 			}
 			public MinMaxGradient startColor { get { return ps.startColor; } set { ps.startColor = value.color; } }
-			public MinMaxCurve startSpeed { get { return ps.speed; } set { ps.speed = value.constantMax; } }
-			public MinMaxCurve startSize { get { return ps.size; } set { ps.size = value.constantMax; } }
 		}
 		public struct ShapeModule {
 			internal ParticleSystem ps;
 			public bool enabled { get { return ps.shapeEnabled; } set { ps.shapeEnabled = value; } }
 			public Vector3 scale { get { return ps.shapeScale; } set { ps.shapeScale = value; } }
 			public float radius { get { return ps.shapeRadius; } set { ps.shapeRadius = value; } }
-		}
-		public struct EmissionModule {
-			internal ParticleSystem ps;
-			public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
-			public MinMaxCurve rateOverTime { get { return ps.rate; } set { ps.rate = value.constantMax; } }
 		}
 		public struct VelocityOverLifetimeModule {
 			internal ParticleSystem ps;

@@ -10,13 +10,11 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time => (float) (Host.inFixed ? Host.fixedTime : Host.time);
 		public static float deltaTime => Host.inFixed ? fixedDeltaTime : Host.deltaTime;
-		public static float smoothDeltaTime => deltaTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedTime => (float) Host.fixedTime;
 		public static float unscaledTime => (float) Host.unscaledTime;
 		public static float unscaledDeltaTime => Host.unscaledDeltaTime;
 		public static float realtimeSinceStartup => (float) Host.unscaledTime;
-		public static float timeSinceLevelLoad => time;
 		public static float timeScale { get; set; } = 1;
 		public static int frameCount => Host.frameCount;
 	}
@@ -26,9 +24,7 @@ namespace UnityEngine {
 	public struct Touch {
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input {
@@ -37,25 +33,12 @@ namespace UnityEngine {
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool GetKey (KeyCode key) => now.Contains (key);
 		public static bool GetKeyDown (KeyCode key) => now.Contains (key) && !before.Contains (key);
 		public static bool GetKeyUp (KeyCode key) => !now.Contains (key) && before.Contains (key);
 		public static bool GetMouseButton (int button) => mouseNow [button];
 		public static bool GetMouseButtonDown (int button) => mouseNow [button] && !mouseBefore [button];
 		public static bool GetMouseButtonUp (int button) => !mouseNow [button] && mouseBefore [button];
-		public static bool anyKey => now.Count > 0 || Array.IndexOf (mouseNow, true) >= 0;
-		public static bool anyKeyDown {
-			get {
-				foreach (var k in now)
-					if (!before.Contains (k))
-						return true;
-				for (int i = 0; i < 3; i++)
-					if (mouseNow [i] && !mouseBefore [i])
-						return true;
-				return false;
-			}
-		}
 		public static Touch[] touches => (Touch[]) touchList.Clone ();
 		public static int touchCount => touchList.Length;
 		public static Touch GetTouch (int index) => touchList [index];
@@ -89,13 +72,9 @@ namespace UnityEngine {
 	}
 
 	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		None = 0, Return = 13, Escape = 27, Space = 32,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4,
 		JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9,
 		JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13, JoystickButton14,
@@ -105,31 +84,17 @@ namespace UnityEngine {
 	public static class Screen {
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
-		public static float dpi { get; set; } = 440;
-		public static Rect safeArea => new Rect (0, 0, width, height);
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
-
-	public static class SleepTimeout {
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
-	}
-
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application {
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
-		public static bool isMobilePlatform => false;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static string version => "1.0";
 		public static int targetFrameRate { get; set; } = -1;
 		// A desktop host: answers a local network; settable for the host. No network call.
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void Quit () { }
-		public static void OpenURL (string url) { }
 	}
 
 	// Key/value store kept in memory and written to filePath by Save: one "type<TAB>key<TAB>value" a line.
@@ -199,27 +164,16 @@ namespace UnityEngine {
 
 	// Prints nothing.
 	public static class Debug {
-		public static bool isDebugBuild => false;
 		public static void Log (object message) { }
 		public static void Log (object message, Object context) { }
-		public static void LogFormat (string format, params object[] args) { }
 		public static void LogWarning (object message) { }
-		public static void LogWarning (object message, Object context) { }
 		public static void LogError (object message) { }
-		public static void LogError (object message, Object context) { }
-		public static void LogException (Exception exception) { }
-		public static void DrawLine (Vector3 start, Vector3 end) { }
-		public static void DrawLine (Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay (Vector3 start, Vector3 dir) { }
-		public static void DrawRay (Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
 	}
 
 	public static class Gizmos {
 		public static Color color { get; set; } = Color.white;
 		public static void DrawCube (Vector3 center, Vector3 size) { }
-		public static void DrawWireCube (Vector3 center, Vector3 size) { }
 		public static void DrawLine (Vector3 from, Vector3 to) { }
-		public static void DrawRay (Vector3 from, Vector3 direction) { }
 		public static void DrawSphere (Vector3 center, float radius) { }
 		public static void DrawWireSphere (Vector3 center, float radius) { }
 	}
@@ -227,8 +181,6 @@ namespace UnityEngine {
 	public sealed class RenderSettings : Object {
 		public static Rendering.AmbientMode ambientMode { get; set; }
 		public static Color ambientLight { get; set; }
-		public static bool fog { get; set; }
-		public static Color fogColor { get; set; }
 	}
 
 	public static class StaticBatchingUtility {
@@ -242,12 +194,5 @@ namespace UnityEngine.Rendering {
 }
 
 namespace UnityEngine.SceneManagement {
-	public struct Scene {
-		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
-	}
-
-	public static class SceneManager {
-		public static Scene GetActiveScene () => new Scene { name = "Game" };
-	}
+	public static class SceneManager { }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine {
 
 	public enum Space { World, Self }
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object {
 		[NonSerialized] internal List<Component> components = new List<Component> ();
 		[NonSerialized] internal Transform m_transform;
@@ -21,12 +19,6 @@ namespace UnityEngine {
 		public GameObject () : this ("New Game Object") { }
 		public GameObject (string name) : this (name, false, typeof (Transform)) {
 			live = true;
-		}
-		public GameObject (string name, params Type[] components) : this (name, false, Array.IndexOf (components, typeof (RectTransform)) >= 0 ? typeof (RectTransform) : typeof (Transform)) {
-			live = true;
-			foreach (var t in components)
-				if (t != typeof (RectTransform) && t != typeof (Transform))
-					AddComponent (t);
 		}
 		internal GameObject (string name, bool prefab, Type transformType) {
 			m_name = name;
@@ -60,10 +52,27 @@ namespace UnityEngine {
 
 		public T AddComponent<T> () where T : Component => (T) AddComponent (typeof (T));
 		public Component AddComponent (Type type) {
+			if (type == typeof (RectTransform))
+				return m_transform as RectTransform ?? ToRectTransform ();
 			var c = Host.Attach (this, type);
 			if (live)
 				Host.Enable (c);
 			return c;
+		}
+
+		// As in Unity, a RectTransform takes the Transform's place.
+		RectTransform ToRectTransform () {
+			Transform old = m_transform;
+			var r = new RectTransform { go = this, localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
+			r.m_parent = old.m_parent;
+			if (!ReferenceEquals (r.m_parent, null))
+				r.m_parent.children [r.m_parent.children.IndexOf (old)] = r;
+			r.children = old.children;
+			foreach (var c in r.children)
+				c.m_parent = r;
+			components [0] = m_transform = r;
+			old.destroyed = true;
+			return r;
 		}
 
 		public T GetComponent<T> () {
@@ -71,12 +80,6 @@ namespace UnityEngine {
 				if (c is T t)
 					return t;
 			return default (T);
-		}
-		public Component GetComponent (Type type) {
-			foreach (var c in components)
-				if (type.IsInstanceOfType (c))
-					return c;
-			return null;
 		}
 		public T[] GetComponents<T> () {
 			var list = new List<T> ();
@@ -111,29 +114,7 @@ namespace UnityEngine {
 			}
 			return default (T);
 		}
-		public T[] GetComponentsInParent<T> (bool includeInactive = false) {
-			var list = new List<T> ();
-			for (var t = m_transform; !ReferenceEquals (t, null); t = t.m_parent)
-				if (includeInactive || t.go.activeInHierarchy)
-					list.AddRange (t.go.GetComponents<T> ());
-			return list.ToArray ();
-		}
 
-		public void SendMessage (string methodName) { Host.SendMessage (this, methodName, null); }
-		public void SendMessage (string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Host.SendMessage (this, methodName, value); }
-
-		public static GameObject Find (string name) {
-			foreach (var g in Host.gameObjects)
-				if (g.live && g.m_name == name)
-					return g;
-			return null;
-		}
-		public static GameObject FindWithTag (string tag) {
-			var all = FindGameObjectsWithTag (tag);
-			return all.Length > 0 ? all [0] : null;
-		}
-		public static GameObject FindGameObjectWithTag (string tag) => FindWithTag (tag);
-		public static GameObject[] FindGameObjectsWithTag (string tag) => Host.gameObjects.FindAll (g => g.live && g.tag == tag).ToArray ();
 	}
 
 	public class Component : Object {
@@ -143,14 +124,10 @@ namespace UnityEngine {
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool CompareTag (string tag) => go.tag == tag;
 		public T GetComponent<T> () => go.GetComponent<T> ();
-		public Component GetComponent (Type type) => go.GetComponent (type);
 		public T[] GetComponents<T> () => go.GetComponents<T> ();
 		public T GetComponentInChildren<T> (bool includeInactive = false) => go.GetComponentInChildren<T> (includeInactive);
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false) => go.GetComponentsInChildren<T> (includeInactive);
 		public T GetComponentInParent<T> () => go.GetComponentInParent<T> ();
-		public T[] GetComponentsInParent<T> (bool includeInactive = false) => go.GetComponentsInParent<T> (includeInactive);
-		public void SendMessage (string methodName) { go.SendMessage (methodName); }
-		public void SendMessage (string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage (methodName, value); }
 		internal virtual void OnHostEnable () { }
 		internal virtual void OnHostDisable () { }
 	}
@@ -178,23 +155,16 @@ namespace UnityEngine {
 		[NonSerialized] internal bool awoken, on, started;
 
 		public Coroutine StartCoroutine (IEnumerator routine) => Host.StartCoroutine (this, routine);
-		public Coroutine StartCoroutine (string methodName) {
-			var m = Host.FindMethod (GetType (), methodName, 0);
-			return m == null ? null : StartCoroutine ((IEnumerator) m.Invoke (this, null));
+		public void StopCoroutine (Coroutine routine) {
+			if (routine != null)
+				Host.StopCoroutines (this, routine, null);
 		}
-		public void StopCoroutine (Coroutine routine) { Host.StopCoroutines (this, routine, null); }
-		public void StopCoroutine (IEnumerator routine) { Host.StopCoroutines (this, null, routine); }
+		public void StopCoroutine (IEnumerator routine) {
+			if (routine != null)
+				Host.StopCoroutines (this, null, routine);
+		}
 		public void StopAllCoroutines () { Host.StopCoroutines (this, null, null); }
 
-		public void Invoke (string methodName, float time) { InvokeRepeating (methodName, time, 0); }
-		public void InvokeRepeating (string methodName, float time, float repeatRate) {
-			var co = StartCoroutine (Host.InvokeRoutine (this, methodName, time, repeatRate));
-			if (co != null)
-				co.invoke = methodName;
-		}
-		public void CancelInvoke () { Host.CancelInvoke (this, null); }
-		public void CancelInvoke (string methodName) { Host.CancelInvoke (this, methodName); }
-		public bool IsInvoking (string methodName) => Host.coroutines.Exists (c => c.owner == this && !c.done && c.invoke == methodName);
 
 		public static void print (object message) { }
 	}
@@ -235,15 +205,6 @@ namespace UnityEngine {
 				p = m_parent.InverseTransformPoint (p);
 			return Divide (Quaternion.Inverse (m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
 		}
-		public Vector3 TransformVector (Vector3 v) {
-			Vector3 r = m_LocalRotation * Vector3.Scale (m_LocalScale, v);
-			return HasParent ? m_parent.TransformVector (r) : r;
-		}
-		public Vector3 InverseTransformVector (Vector3 v) {
-			if (HasParent)
-				v = m_parent.InverseTransformVector (v);
-			return Divide (Quaternion.Inverse (m_LocalRotation) * v, m_LocalScale);
-		}
 		public Vector3 TransformDirection (Vector3 d) => rotation * d;
 		public Vector3 InverseTransformDirection (Vector3 d) => Quaternion.Inverse (rotation) * d;
 
@@ -251,17 +212,6 @@ namespace UnityEngine {
 			position += relativeTo == Space.Self ? TransformDirection (translation) : translation;
 		}
 		public void Translate (float x, float y, float z, Space relativeTo = Space.Self) { Translate (new Vector3 (x, y, z), relativeTo); }
-		public void Rotate (Vector3 eulers, Space relativeTo = Space.Self) {
-			var q = Quaternion.Euler (eulers);
-			if (relativeTo == Space.Self)
-				localRotation = m_LocalRotation * q;
-			else
-				rotation = q * rotation;
-		}
-		public void Rotate (float x, float y, float z, Space relativeTo = Space.Self) { Rotate (new Vector3 (x, y, z), relativeTo); }
-		public void LookAt (Vector3 worldPosition) { LookAt (worldPosition, Vector3.up); }
-		public void LookAt (Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation (worldPosition - position, worldUp); }
-		public void LookAt (Transform target) { LookAt (target.position, Vector3.up); }
 
 		public Transform parent { get { return m_parent; } set { SetParent (value, true); } }
 		public void SetParent (Transform parent) { SetParent (parent, true); }
@@ -302,20 +252,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public void DetachChildren () {
-			foreach (var c in children.ToArray ())
-				c.SetParent (null);
-		}
-		public int GetSiblingIndex () => HasParent ? m_parent.children.IndexOf (this) : 0;
-		public void SetSiblingIndex (int index) {
-			if (!HasParent)
-				return;
-			var list = m_parent.children;
-			list.Remove (this);
-			list.Insert (Mathf.Clamp (index, 0, list.Count), this);
-		}
-		public void SetAsFirstSibling () { SetSiblingIndex (0); }
-		public void SetAsLastSibling () { SetSiblingIndex (int.MaxValue); }
 		public IEnumerator GetEnumerator () {
 			for (int i = 0; i < children.Count; i++)
 				yield return children [i];
@@ -331,6 +267,5 @@ namespace UnityEngine {
 			get { return localPosition; }
 			set { localPosition = new Vector3 (value.x, value.y, localPosition.z); }
 		}
-		public Rect rect => new Rect (-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
 	}
 }

@@ -9,9 +9,6 @@ namespace UnityEngine {
 
 	public static class Host {
 		public static float frameStep = 1f / 60f;
-		public static string[] layerNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-			null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
-			null, null, null, null, null, null, null, null };
 
 		internal static List<GameObject> gameObjects = new List<GameObject> ();
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour> ();
@@ -23,7 +20,7 @@ namespace UnityEngine {
 		internal static int frameCount;
 		internal static bool inFixed;
 		static HashSet<string> reported = new HashSet<string> ();
-		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo> ();
+		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo> ();
 		static readonly Assembly engine = typeof (Host).Assembly;
 		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -36,7 +33,7 @@ namespace UnityEngine {
 			Refresh (go);
 		}
 
-		// Ends the whole scene; settings (frameStep, fixedDeltaTime, gravity, Screen, layer names, PlayerPrefs.filePath) stay.
+		// Ends the whole scene; settings (frameStep, fixedDeltaTime, gravity, Screen, PlayerPrefs.filePath) stay.
 		public static void Reset () {
 			foreach (var g in gameObjects.ToArray ())
 				if (!g.destroyed && ReferenceEquals (g.transform.m_parent, null))
@@ -88,7 +85,6 @@ namespace UnityEngine {
 			foreach (var c in specials.ToArray ())
 				if (c is Animator a && !a.destroyed && a.go.live && a.enabled)
 					a.Tick (deltaTime);
-			Resume (5);
 			foreach (var d in doomed.ToArray ())
 				if (d.Value <= time + 1e-7) {
 					doomed.Remove (d);
@@ -119,36 +115,27 @@ namespace UnityEngine {
 
 		// ---- messages ----
 
-		// The most-derived parameterless (or one-parameter) method of that name in the game's code, any access.
-		internal static MethodInfo FindMethod (Type type, string name, int parameters) {
-			if (!methods.TryGetValue ((type, name, parameters), out var found)) {
+		// The most-derived parameterless method of that name in the game's code, any access.
+		static MethodInfo FindMethod (Type type, string name) {
+			if (!methods.TryGetValue ((type, name), out var found)) {
 				for (var t = type; found == null && t != null && t.Assembly != engine; t = t.BaseType)
-					foreach (var m in t.GetMethods (Members))
-						if (m.Name == name && m.GetParameters ().Length == parameters && !m.IsGenericMethodDefinition) {
-							found = m;
-							break;
-						}
-				methods [(type, name, parameters)] = found;
+					found = t.GetMethod (name, Members, null, Type.EmptyTypes, null);
+				methods [(type, name)] = found;
 			}
 			return found;
 		}
 		internal static void Send (object target, string message) {
-			var m = FindMethod (target.GetType (), message, 0);
+			var m = FindMethod (target.GetType (), message);
 			if (m == null)
 				return;
 			var r = Call (target, m, null);
 			if (r is IEnumerator e && target is MonoBehaviour mb)
 				StartCoroutine (mb, e);
 		}
-		internal static void SendMessage (GameObject go, string message, object value) {
+		internal static void SendMessage (GameObject go, string message) {
 			foreach (var c in go.components.ToArray ())
-				if (c is MonoBehaviour m && !m.destroyed) {
-					var mi = value != null ? FindMethod (m.GetType (), message, 1) : null;
-					if (mi != null)
-						Call (m, mi, new[] { value });
-					else
-						Send (m, message);
-				}
+				if (c is MonoBehaviour m && !m.destroyed)
+					Send (m, message);
 		}
 		static object Call (object target, MethodInfo m, object[] args) {
 			try {
@@ -277,7 +264,7 @@ namespace UnityEngine {
 		}
 
 		// ---- coroutines ----
-		// kind: 0 next frame, 1 game-time seconds, 2 real-time seconds, 3 fixed update, 4 nested coroutine, 5 end of frame.
+		// kind: 0 next frame, 1 game-time seconds, 2 real-time seconds, 3 fixed update, 4 nested coroutine.
 
 		internal static Coroutine StartCoroutine (MonoBehaviour m, IEnumerator routine) {
 			if (routine == null)
@@ -320,8 +307,6 @@ namespace UnityEngine {
 				co.until = unscaledTime + r.seconds;
 			} else if (y is WaitForFixedUpdate)
 				co.kind = 3;
-			else if (y is WaitForEndOfFrame)
-				co.kind = 5;
 			else if (y is Coroutine c) {
 				if (!c.done) {
 					co.kind = 4;
@@ -339,7 +324,7 @@ namespace UnityEngine {
 			foreach (var co in coroutines.ToArray ()) {
 				if (co.done || co.kind != kind && !(kind == 0 && (co.kind == 1 || co.kind == 2)))
 					continue;
-				bool ready = kind == 3 || kind == 5 || co.frame < frameCount
+				bool ready = kind == 3 || co.frame < frameCount
 					&& (co.kind == 0 || co.kind == 1 && time + 1e-7 >= co.until || co.kind == 2 && unscaledTime + 1e-7 >= co.until);
 				if (ready && !co.owner.destroyed && co.owner.go.live)
 					Step (co);
@@ -348,22 +333,6 @@ namespace UnityEngine {
 		internal static void StopCoroutines (MonoBehaviour m, Coroutine one, IEnumerator routine) {
 			foreach (var co in coroutines.ToArray ())
 				if (co.owner == m && (one == null && routine == null || co == one || co.routine == routine)) {
-					co.done = true;
-					coroutines.Remove (co);
-				}
-		}
-		internal static IEnumerator InvokeRoutine (MonoBehaviour m, string method, float time, float repeat) {
-			yield return new WaitForSeconds (time);
-			while (true) {
-				Send (m, method);
-				if (repeat <= 0)
-					yield break;
-				yield return new WaitForSeconds (repeat);
-			}
-		}
-		internal static void CancelInvoke (MonoBehaviour m, string method) {
-			foreach (var co in coroutines.ToArray ())
-				if (co.owner == m && co.invoke != null && (method == null || co.invoke == method)) {
 					co.done = true;
 					coroutines.Remove (co);
 				}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (math types: vectors, quaternion, colour, Mathf, Random); not Unity's code.
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine {
 
@@ -139,10 +140,6 @@ namespace UnityEngine {
 		}
 		public static Quaternion Inverse (Quaternion q) => new Quaternion (-q.x, -q.y, -q.z, q.w);
 		public static float Dot (Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		public static float Angle (Quaternion a, Quaternion b) {
-			float d = Math.Min (Math.Abs (Dot (a, b)), 1f);
-			return d > 0.999999f ? 0 : (float) Math.Acos (d) * 2 * Mathf.Rad2Deg;
-		}
 		public static Quaternion LookRotation (Vector3 forward) => LookRotation (forward, Vector3.up);
 		public static Quaternion LookRotation (Vector3 forward, Vector3 up) {
 			Vector3 f = forward.normalized;
@@ -185,28 +182,24 @@ namespace UnityEngine {
 			Vector3 c = Vector3.Cross (a, b);
 			return new Quaternion (c.x, c.y, c.z, 1 + d).normalized;
 		}
-		public static Quaternion Lerp (Quaternion a, Quaternion b, float t) => LerpUnclamped (a, b, Mathf.Clamp01 (t));
-		public static Quaternion LerpUnclamped (Quaternion a, Quaternion b, float t) {
+		public static Quaternion Lerp (Quaternion a, Quaternion b, float t) {
+			t = Mathf.Clamp01 (t);
 			if (Dot (a, b) < 0)
 				b = new Quaternion (-b.x, -b.y, -b.z, -b.w);
 			return new Quaternion (a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
 		}
-		public static Quaternion Slerp (Quaternion a, Quaternion b, float t) => SlerpUnclamped (a, b, Mathf.Clamp01 (t));
-		public static Quaternion SlerpUnclamped (Quaternion a, Quaternion b, float t) {
+		public static Quaternion Slerp (Quaternion a, Quaternion b, float t) {
+			t = Mathf.Clamp01 (t);
 			float d = Dot (a, b);
 			if (d < 0) {
 				d = -d;
 				b = new Quaternion (-b.x, -b.y, -b.z, -b.w);
 			}
 			if (d > 0.9995f)
-				return LerpUnclamped (a, b, t);
+				return Lerp (a, b, t);
 			double th = Math.Acos (d), s = Math.Sin (th);
 			float wa = (float) (Math.Sin ((1 - t) * th) / s), wb = (float) (Math.Sin (t * th) / s);
 			return new Quaternion (a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-		}
-		public static Quaternion RotateTowards (Quaternion from, Quaternion to, float maxDegrees) {
-			float a = Angle (from, to);
-			return a == 0 ? to : SlerpUnclamped (from, to, Math.Min (1f, maxDegrees / a));
 		}
 		public static Quaternion operator * (Quaternion a, Quaternion b) => new Quaternion (
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -235,26 +228,20 @@ namespace UnityEngine {
 		public static Color green => new Color (0, 1, 0);
 		public static Color blue => new Color (0, 0, 1);
 		public static Color yellow => new Color (1, 0.92156863f, 0.015686275f);
-		public static Color cyan => new Color (0, 1, 1);
-		public static Color magenta => new Color (1, 0, 1);
 		public static Color gray => new Color (0.5f, 0.5f, 0.5f);
-		public static Color grey => gray;
 		public static Color clear => new Color (0, 0, 0, 0);
 		public static Color Lerp (Color x, Color y, float t) {
 			t = Mathf.Clamp01 (t);
 			return new Color (x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
 		}
 		public static Color operator * (Color c, float d) => new Color (c.r * d, c.g * d, c.b * d, c.a * d);
-		public static Color operator * (Color x, Color y) => new Color (x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-		public static Color operator + (Color x, Color y) => new Color (x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-		public static Color operator - (Color x, Color y) => new Color (x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
 		public static bool operator == (Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
 		public static bool operator != (Color x, Color y) => !(x == y);
 		public static implicit operator Vector4 (Color c) => new Vector4 (c.r, c.g, c.b, c.a);
 		public static implicit operator Color (Vector4 v) => new Color (v.x, v.y, v.z, v.w);
 		public override bool Equals (object o) => o is Color c && this == c;
 		public override int GetHashCode () => r.GetHashCode () ^ (g.GetHashCode () << 2) ^ (b.GetHashCode () >> 2) ^ (a.GetHashCode () >> 1);
-		public override string ToString () => "RGBA(" + r.ToString ("F3", CultureInfo.InvariantCulture) + ", " + g.ToString ("F3", CultureInfo.InvariantCulture) + ", " + b.ToString ("F3", CultureInfo.InvariantCulture) + ", " + a.ToString ("F3", CultureInfo.InvariantCulture) + ")";
+		public override string ToString () => "RGBA(" + string.Join (", ", new[] { r, g, b, a }.Select (f => f.ToString ("F3", CultureInfo.InvariantCulture))) + ")";
 	}
 
 	public struct Color32 {
@@ -283,20 +270,14 @@ namespace UnityEngine {
 		public static int Clamp (int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01 (float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 		public static float Lerp (float a, float b, float t) => a + (b - a) * Clamp01 (t);
-		public static float LerpUnclamped (float a, float b, float t) => a + (b - a) * t;
 		public static float InverseLerp (float a, float b, float v) => a != b ? Clamp01 ((v - a) / (b - a)) : 0;
 		public static float Repeat (float t, float length) => Clamp (t - Floor (t / length) * length, 0, length);
-		public static float PingPong (float t, float length) { t = Repeat (t, length * 2); return length - Abs (t - length); }
 		public static float DeltaAngle (float a, float b) { float d = Repeat (b - a, 360); return d > 180 ? d - 360 : d; }
 		public static float LerpAngle (float a, float b, float t) => a + DeltaAngle (a, b) * Clamp01 (t);
 		public static float MoveTowards (float a, float b, float maxDelta) => Abs (b - a) <= maxDelta ? b : a + Sign (b - a) * maxDelta;
-		public static float MoveTowardsAngle (float a, float b, float maxDelta) => MoveTowards (a, a + DeltaAngle (a, b), maxDelta);
-		public static float SmoothStep (float from, float to, float t) { t = Clamp01 (t); t = t * t * (3 - 2 * t); return from + (to - from) * t; }
-		public static float SmoothDamp (float current, float target, ref float velocity, float smoothTime, float maxSpeed = Infinity) {
-			return SmoothDamp (current, target, ref velocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
 		// Critically damped spring (series approximation of exp).
-		public static float SmoothDamp (float current, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime) {
+		public static float SmoothDamp (float current, float target, ref float velocity, float smoothTime, float maxSpeed = Infinity) {
+			float deltaTime = Time.deltaTime;
 			smoothTime = Max (0.0001f, smoothTime);
 			float omega = 2f / smoothTime, x = omega * deltaTime;
 			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
@@ -318,15 +299,9 @@ namespace UnityEngine {
 		public static float Sin (float f) => (float) Math.Sin (f);
 		public static float Cos (float f) => (float) Math.Cos (f);
 		public static float Tan (float f) => (float) Math.Tan (f);
-		public static float Asin (float f) => (float) Math.Asin (f);
-		public static float Acos (float f) => (float) Math.Acos (f);
-		public static float Atan (float f) => (float) Math.Atan (f);
 		public static float Atan2 (float y, float x) => (float) Math.Atan2 (y, x);
 		public static float Sqrt (float f) => (float) Math.Sqrt (f);
 		public static float Pow (float f, float p) => (float) Math.Pow (f, p);
-		public static float Exp (float f) => (float) Math.Exp (f);
-		public static float Log (float f) => (float) Math.Log (f);
-		public static float Log10 (float f) => (float) Math.Log10 (f);
 		public static float Floor (float f) => (float) Math.Floor (f);
 		public static float Ceil (float f) => (float) Math.Ceiling (f);
 		public static float Round (float f) => (float) Math.Round (f);
@@ -360,15 +335,11 @@ namespace UnityEngine {
 				return max + 1 + (int) (Next () % (uint) (min - max));
 			return min + (int) (Next () % (uint) (max - min));
 		}
-		public static Vector3 onUnitSphere {
+		public static Vector3 insideUnitSphere {
 			get {
-				float z = Range (-1f, 1f), a = Range (0f, 2 * Mathf.PI), r = Mathf.Sqrt (1 - z * z);
-				return new Vector3 (r * Mathf.Cos (a), r * Mathf.Sin (a), z);
+				float z = Range (-1f, 1f), a = Range (0f, 2 * Mathf.PI), r = Mathf.Sqrt (1 - z * z), d = Mathf.Pow (value, 1f / 3f);
+				return new Vector3 (r * Mathf.Cos (a), r * Mathf.Sin (a), z) * d;
 			}
-		}
-		public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow (value, 1f / 3f);
-		public static Vector2 insideUnitCircle {
-			get { float a = Range (0f, 2 * Mathf.PI), r = Mathf.Sqrt (value); return new Vector2 (r * Mathf.Cos (a), r * Mathf.Sin (a)); }
 		}
 	}
 
@@ -382,21 +353,12 @@ namespace UnityEngine {
 			Vector3 a = min, b = max;
 			return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
 		}
-		public bool Intersects (Bounds o) {
-			Vector3 a = min, b = max, c = o.min, d = o.max;
-			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
+		public void Encapsulate (Vector3 p) {
+			Vector3 a = Vector3.Min (min, p), b = Vector3.Max (max, p);
+			extents = (b - a) * 0.5f;
+			center = a + extents;
 		}
-		public void Encapsulate (Vector3 p) { SetMinMax (Vector3.Min (min, p), Vector3.Max (max, p)); }
-		public void SetMinMax (Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
 		public override string ToString () => "Center: " + center + ", Extents: " + extents;
-	}
-
-	public struct Rect {
-		public float x, y, width, height;
-		public Rect (float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public Vector2 center => new Vector2 (x + width / 2, y + height / 2);
-		public Vector2 size => new Vector2 (width, height);
-		public bool Contains (Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
 	}
 
 	public struct Ray {
@@ -405,17 +367,13 @@ namespace UnityEngine {
 		public Vector3 origin { get { return o; } set { o = value; } }
 		public Vector3 direction { get { return d; } set { d = value.normalized; } }
 		public Vector3 GetPoint (float distance) => o + d * distance;
-		public override string ToString () => "Origin: " + o + ", Dir: " + d;
 	}
 
 	public struct Plane {
 		public Vector3 normal;
 		public float distance;
 		public Plane (Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot (normal, inPoint); }
-		public Plane (Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
 		public void SetNormalAndPosition (Vector3 inNormal, Vector3 inPoint) { this = new Plane (inNormal, inPoint); }
-		public float GetDistanceToPoint (Vector3 p) => Vector3.Dot (normal, p) + distance;
-		public bool GetSide (Vector3 p) => GetDistanceToPoint (p) > 0;
 		public bool Raycast (Ray ray, out float enter) {
 			float vd = Vector3.Dot (ray.direction, normal), nd = -Vector3.Dot (ray.origin, normal) - distance;
 			if (Mathf.Approximately (vd, 0)) {
@@ -432,17 +390,6 @@ namespace UnityEngine {
 		public int value { get { return mask; } set { mask = value; } }
 		public static implicit operator int (LayerMask m) => m.mask;
 		public static implicit operator LayerMask (int i) => new LayerMask { mask = i };
-		public static string LayerToName (int layer) => layer >= 0 && layer < 32 ? Host.layerNames [layer] ?? "" : "";
-		public static int NameToLayer (string name) => Array.IndexOf (Host.layerNames, name);
-		public static int GetMask (params string[] names) {
-			int m = 0;
-			foreach (var n in names) {
-				int l = NameToLayer (n);
-				if (l >= 0)
-					m |= 1 << l;
-			}
-			return m;
-		}
 	}
 
 	[Serializable]
@@ -460,8 +407,6 @@ namespace UnityEngine {
 		public Keyframe[] keys;
 		public AnimationCurve (params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 		public AnimationCurve () : this (new Keyframe[0]) { }
-		public int length => keys.Length;
-		public Keyframe this [int i] => keys [i];
 		public static AnimationCurve Linear (float t0, float v0, float t1, float v1) {
 			float s = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0;
 			return new AnimationCurve (new Keyframe (t0, v0, 0, s), new Keyframe (t1, v1, s, 0));

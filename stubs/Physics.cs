@@ -4,15 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
 	public class Collider : Component {
 		bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody> ();
+				public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody> ();
 		public virtual Bounds bounds => new Bounds (transform.position, Vector3.zero);
 	}
 
@@ -31,21 +28,13 @@ namespace UnityEngine {
 		}
 	}
 
-	public class SphereCollider : Collider {
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-	}
-
 	public class CapsuleCollider : Collider {
-		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2;
-		public int direction { get; set; } = 1;
 	}
 
 	public class MeshCollider : Collider {
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 	}
 
 	public struct RaycastHit {
@@ -54,7 +43,6 @@ namespace UnityEngine {
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	// Not kinematic: each physics step velocity += gravity * dt (if useGravity), position += velocity * dt. No collisions.
@@ -64,12 +52,6 @@ namespace UnityEngine {
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public float mass { get; set; } = 1;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition (Vector3 position) { transform.position = position; }
-		public void MoveRotation (Quaternion rotation) { transform.rotation = rotation; }
 		public void AddForce (Vector3 force, ForceMode mode = ForceMode.Force) {
 			if (isKinematic)
 				return;
@@ -77,13 +59,11 @@ namespace UnityEngine {
 				force /= mass;
 			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
 		}
-		public void AddTorque (Vector3 torque, ForceMode mode = ForceMode.Force) { }
 		internal void Step (float dt) {
 			if (isKinematic)
 				return;
 			if (useGravity)
 				velocity += Physics.gravity * dt;
-			velocity *= Mathf.Clamp01 (1 - drag * dt);
 			transform.position += velocity * dt;
 		}
 	}
@@ -93,39 +73,28 @@ namespace UnityEngine {
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3 (0, -9.81f, 0);
-		public static bool queriesHitTriggers { get; set; } = true;
 
-		public static bool Raycast (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-			return Raycast (origin, direction, out RaycastHit hit, maxDistance, layerMask, queryTriggerInteraction);
+		public static bool Raycast (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Raycast (origin, direction, out RaycastHit hit, maxDistance, layerMask);
 		}
-		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-			var hits = Cast (origin, direction, maxDistance, layerMask, queryTriggerInteraction);
+		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			var hits = Cast (origin, direction, maxDistance, layerMask);
 			hitInfo = hits.Count > 0 ? hits [0] : default (RaycastHit);
 			return hits.Count > 0;
 		}
-		public static bool Raycast (Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-			return Raycast (ray.origin, ray.direction, out RaycastHit hit, maxDistance, layerMask, queryTriggerInteraction);
-		}
-		public static bool Raycast (Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-			return Raycast (ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-		}
-		public static RaycastHit[] RaycastAll (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-			return Cast (origin, direction, maxDistance, layerMask, queryTriggerInteraction).ToArray ();
-		}
-		public static RaycastHit[] RaycastAll (Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-			return RaycastAll (ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+		public static RaycastHit[] RaycastAll (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Cast (origin, direction, maxDistance, layerMask).ToArray ();
 		}
 
 		// Hits on enabled box colliders of live active objects in the mask, nearest first.
 		// As in Unity, a box that contains the ray's origin is not hit.
-		static List<RaycastHit> Cast (Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q) {
+		static List<RaycastHit> Cast (Vector3 origin, Vector3 direction, float maxDistance, int layerMask) {
 			var hits = new List<RaycastHit> ();
 			Vector3 d = direction.normalized;
 			if (d == Vector3.zero)
 				return hits;
-			bool triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
 			foreach (var c in Host.specials)
-				if (c is BoxCollider b && !b.destroyed && b.enabled && b.go.live && (layerMask & (1 << b.go.layer)) != 0 && (triggers || !b.isTrigger)
+				if (c is BoxCollider b && !b.destroyed && b.enabled && b.go.live && (layerMask & (1 << b.go.layer)) != 0
 					&& Hit (b, origin, d, maxDistance, out RaycastHit h))
 					hits.Add (h);
 			hits.Sort ((x, y) => x.distance.CompareTo (y.distance));
@@ -161,7 +130,7 @@ namespace UnityEngine {
 				return false;
 			var n = Vector3.zero;
 			n [axis] = v [axis] > 0 ? -1 : 1;
-			hit = new RaycastHit { point = origin + d * near, distance = near, normal = t.TransformVector (n).normalized, collider = b };
+			hit = new RaycastHit { point = origin + d * near, distance = near, normal = t.TransformDirection (n), collider = b };
 			return true;
 		}
 	}

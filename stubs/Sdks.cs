@@ -33,12 +33,9 @@ namespace GameAnalyticsSDK {
 	public enum GAProgressionStatus { Undefined = 0, Start = 1, Complete = 2, Fail = 3 }
 
 	public class GameAnalytics {
-		public static void Initialize () { }
 		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01) { }
 		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01, string progression02) { }
 		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01, string progression02, string progression03) { }
-		public static void NewDesignEvent (string eventName) { }
-		public static void NewDesignEvent (string eventName, float eventValue) { }
 	}
 }
 
@@ -53,7 +50,6 @@ namespace UnityEngine.Analytics {
 		public static AnalyticsResult LevelStart (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
 		public static AnalyticsResult LevelComplete (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
 		public static AnalyticsResult LevelFail (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
-		public static AnalyticsResult Custom (string eventName, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
 	}
 }
 
