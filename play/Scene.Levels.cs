@@ -96,11 +96,17 @@ namespace Play {
 			Ground (stepUp.transform, 12, 24, 4, 12);
 			patterns.Add (stepUp);
 
+			Pattern gap = NewPattern ("Gap", 24, 0);
+			Ground (gap.transform, 0, 8, 0);
+			Ground (gap.transform, 14, 24, 0);
+			patterns.Add (gap);
+
 			Pattern end = NewPattern ("End", 24, 0);
 			Ground (end.transform, 0, 24, 0);
 			Door (end.transform, 12, 0);
 			patterns.Add (end);
 
+			PiecePatterns (patterns);
 			return patterns.ToArray ();
 		}
 
@@ -117,10 +123,8 @@ namespace Play {
 			FullEnvironment[] environments = BuildEnvironments ();
 			List<Level> levels = new List<Level> ();
 			levels.Add (NewLevel ("Level 1", environments [0], new string[] { "Start", "StepUp" }, "End"));
-			Level random = NewLevel ("Level 2", environments [1], new string[] { "Start" }, "End");
-			random.progressionType = Level.ProgressionType.Random;
-			random.length = 60;
-			levels.Add (random);
+			levels.Add (NewLevel ("Level 2", environments [1], new string[] { "Start", "Gap" }, "End"));
+			PieceLevels (levels, environments);
 			return levels.ToArray ();
 		}
 	}

@@ -94,10 +94,49 @@ namespace Play {
 			Watch ("shop", The.gameUI.shopMenu.gameObject.activeSelf ? "open " + The.gameUI.shopMenu.currentPage : "closed");
 			Watch ("door", The.finishDoor && The.finishDoor.anim.GetBool ("Open") ? "open" : "closed");
 			Watch ("cutscene", The.gameLogic.cutscene.ToString ());
+			Pieces (player);
 			if (Time.time + 0.0001f >= nextReport) {
 				nextReport += 0.5f;
 				print (Stamp () + string.Format (CultureInfo.InvariantCulture, "{0} x={1:0.00} y={2:0.00} state={3} v=({4:0.0},{5:0.0}) alive={6}",
 					The.gameLogic.mode, player.transform.position.x, player.transform.position.y, player.state, player.velocity.x, player.velocity.y, player.alive));
+			}
+		}
+
+		// Level pieces and what the player does with them.
+		readonly HashSet<GameObject> steps = new HashSet<GameObject> ();
+		void Pieces (Player p) {
+			Watch ("ledge", p.state == Pawn.State.LedgeGrab && p.grabbedObject ? "grab " + p.grabbedObject.GetType ().Name + " " + p.ledgeType : p.climbingLedge ? (p.halfLedge ? "half-ledge climb" : "climb") : "-");
+			Watch ("jump", p.jumpType.ToString ());
+			Watch ("wall", p.wallBounce ? "bounce" : p.animator.GetBool ("WallStop") ? "stop" : "-");
+			Watch ("camera", The.gameCamera.type.ToString ());
+			Watch ("sword", p.weaponDrawn ? (p.animator.GetBool ("GroundSlash") ? "ground slash" : p.animator.GetBool ("Attack") || p.animator.GetBool ("RunningAttack") ? "slash" : "drawn") : "away");
+			foreach (Enemy e in The.gameLogic.enemies)
+				if (e)
+					Watch ("enemy " + e.name, e.alive ? "alive" : "dead " + e.deathType);
+			foreach (TilePiece t in The.gameLogic.tilePieces) {
+				if (!t)
+					continue;
+				string key = t.GetType ().Name + " " + t.name + " x=" + Mathf.RoundToInt (t.transform.position.x), value = null;
+				if (t is CrumblingPlatform c)
+					value = !c.gameObject.activeSelf ? "crashed" : !c.boxCollider.enabled ? "falling" : c.crumbling ? "crumbling" : "whole";
+				else if (t is SpikePlatform s)
+					value = (s.spiked ? "spikes up" : "spikes down") + (s.activated ? "" : ", off");
+				else if (t is PressurePlate pp)
+					value = pp.pressed ? "pressed" : "up";
+				else if (t is Gate g)
+					value = g.open ? "open" : "closed";
+				else if (t is Block b && b.startMove)
+					value = b.moving ? "moving" : "waiting";
+				else if (t is Slicer sl)
+					value = sl.slicing ? "slicing" : "still";
+				if (value != null)
+					Watch (key, value);
+			}
+			if (Time.time + 0.0001f >= nextReport) {
+				foreach (GameObject go in Host.objects)
+					if (go.name.StartsWith ("footstepParticles"))
+						steps.Add (go);
+				Watch ("footsteps", steps.Count.ToString ());
 			}
 		}
 

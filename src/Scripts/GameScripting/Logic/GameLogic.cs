@@ -56,8 +56,10 @@ public class GameLogic : MonoBehaviour {
 
 	/// <summary> The main menu's play button. </summary>
 	public void Play () {
-		if (mode == GameMode.MainMenu)
-			SwitchMode (GameMode.Gameplay);
+		if (mode != GameMode.MainMenu)
+			return;
+		SwitchMode (GameMode.Gameplay);
+		The.world.ambientSource.volume = 1;
 	}
 
 	void SwitchMode (GameMode target) {
@@ -204,6 +206,7 @@ public class GameLogic : MonoBehaviour {
 	public void Revive () {
 		SwitchMode (GameMode.Gameplay);
 		reviving = false;
+		Var.Save ();
 		SpawnPlayer (currentPattern);
 	}
 
