@@ -23,13 +23,14 @@ namespace Play {
 			// Ledges: a half-ledge step, a high edge, a wall with a JumpUp ledge, a wall with a JumpAway ledge
 			Pattern ledges = NewPattern ("Ledges", 100, 8);
 			Ground (ledges.transform, 0, 16, 0);
-			Ground (ledges.transform, 16, 32, 1.5f);
-			Ground (ledges.transform, 32, 48, 5.5f);
-			Ground (ledges.transform, 48, 60, 0);
-			Ground (ledges.transform, 60, 76, 8, 16);
-			LedgeAt (ledges.transform, 59.6f, 4.5f, Pawn.Direction.Left, Ledge.Type.JumpUp);
-			Ground (ledges.transform, 76, 90, 8);
-			Ground (ledges.transform, 90, 100, 8, 16);
+			Ground (ledges.transform, 16, 32, 3.5f);
+			Ground (ledges.transform, 32, 48, 7.5f, 12);
+			Ground (ledges.transform, 48, 60, 3.5f);
+			Ground (ledges.transform, 60, 76, 10, 16);
+			LedgeAt (ledges.transform, 59.6f, 8, Pawn.Direction.Left, Ledge.Type.JumpUp);
+			Ground (ledges.transform, 76, 90, 10, 16);
+			Ground (ledges.transform, 90, 100, 18, 24);
+			LedgeAt (ledges.transform, 89.6f, 14.5f, Pawn.Direction.Left, Ledge.Type.JumpAway);
 			patterns.Add (ledges);
 		}
 

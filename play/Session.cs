@@ -92,6 +92,18 @@ namespace Play {
 			Watch ("potions", Var.revivePotionCount.ToString ());
 			Watch ("revive screen", The.gameUI.reviveScreen.gameObject.activeSelf ? "open " + The.gameUI.reviveScreen.type : "closed");
 			Watch ("shop", The.gameUI.shopMenu.gameObject.activeSelf ? "open " + The.gameUI.shopMenu.currentPage : "closed");
+			Watch ("wearing", player.headSkin.name + " " + player.torsoSkin.name + " " + player.legSkin.name + " " + player.weapon.name);
+			if (The.gameUI.shopOpen) {
+				string slots = "";
+				foreach (ShopSlot slot in The.gameUI.shopMenu.skinSlots)
+					if (slot)
+						slots += " " + slot.name + (slot.wornGraphics.activeSelf ? "=worn" : slot.lockedGraphics.activeSelf ? "=locked" : "=unlocked");
+				Watch ("slots", slots.Trim ());
+			}
+			string effects = "";
+			foreach (GameEffect effect in The.gameUI.canvas.GetComponentsInChildren<GameEffect> ())
+				effects += " " + effect.name;
+			Watch ("ui effects", effects.Trim ());
 			Watch ("door", The.finishDoor && The.finishDoor.anim.GetBool ("Open") ? "open" : "closed");
 			Watch ("cutscene", The.gameLogic.cutscene.ToString ());
 			Pieces (player);
@@ -105,7 +117,7 @@ namespace Play {
 		// Level pieces and what the player does with them.
 		readonly HashSet<GameObject> steps = new HashSet<GameObject> ();
 		void Pieces (Player p) {
-			Watch ("ledge", p.state == Pawn.State.LedgeGrab && p.grabbedObject ? "grab " + p.grabbedObject.GetType ().Name + " " + p.ledgeType : p.climbingLedge ? (p.halfLedge ? "half-ledge climb" : "climb") : "-");
+			Watch ("ledge", p.state == Pawn.State.LedgeGrab && p.grabbedObject ? "grab " + p.grabbedObject.GetType ().Name + (p.grabbedObject is Ledge ? " " + p.ledgeType : "") + (p.halfLedge ? " (half-ledge)" : "") : p.climbingLedge ? (p.halfLedge ? "half-ledge climb" : "climb") : "-");
 			Watch ("jump", p.jumpType.ToString ());
 			Watch ("wall", p.wallBounce ? "bounce" : p.animator.GetBool ("WallStop") ? "stop" : "-");
 			Watch ("camera", The.gameCamera.type.ToString ());
