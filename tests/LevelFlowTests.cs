@@ -38,5 +38,17 @@ namespace Tests {
 			Assert.Equal (x, The.player.transform.position.x);
 			Assert.Equal (Pawn.State.Standing, The.player.state);
 		}
+
+		[Fact]
+		public void SettingLevelCurrentBuildsThatLevel () {
+			Session game = Game.Start ("--level", "1");
+			game.RunUntil (0.5f);
+			Level.current = The.gameLogic.levels [1];
+			game.RunUntil (1);
+			Assert.Equal (2, Var.currentLevel);
+			Assert.Same (The.gameLogic.levels [1], Level.current);
+			Assert.Equal ("Start", The.gameLogic.currentPattern.name);
+			Assert.Equal (3, The.player.transform.position.x, 1);
+		}
 	}
 }

@@ -87,5 +87,17 @@ namespace Tests {
 			Assert.Equal ("Gap", The.gameLogic.currentPattern.name);
 			Assert.False (Heyzap.HZIncentivizedAd.IsAvailable ());
 		}
+
+		[Fact]
+		public void WithoutInternetTheAdButtonDoesNothing () {
+			Session game = Die ();
+			Application.internetReachability = NetworkReachability.NotReachable;
+			Heyzap.HZIncentivizedAd.MakeAvailableForTest ();
+			Scene.Click ("revive-ad");
+			game.RunUntil (8);
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Assert.False (The.player.alive);
+			Assert.True (Heyzap.HZIncentivizedAd.IsAvailable ());
+		}
 	}
 }
