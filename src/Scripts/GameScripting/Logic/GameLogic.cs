@@ -43,7 +43,7 @@ public class GameLogic : MonoBehaviour {
 
 	void Start () {
 		SwitchMode (GameMode.MainMenu);
-		GotoSpecificLevel (levels [(Var.currentLevel - 1) % levels.Length], true);
+		GotoSpecificLevel (GetLevel (Var.currentLevel), true);
 	}
 
 	void FixedUpdate () {
@@ -81,10 +81,15 @@ public class GameLogic : MonoBehaviour {
 		if (level == currentLevel && !rebuild)
 			return;
 		int index = System.Array.IndexOf (levels, level);
-		if (index >= 0 && index != (Var.currentLevel - 1) % levels.Length)
+		if (index >= 0 && GetLevel (Var.currentLevel) != level)
 			Var.currentLevel = index + 1;
 		currentLevel = level;
 		BuildLevel ();
+	}
+
+	/// <summary> Levels repeat after the last one. </summary>
+	Level GetLevel (int number) {
+		return levels [(number - 1) % levels.Length];
 	}
 
 	public void GotoNextLevel (float delay) {
@@ -96,7 +101,7 @@ public class GameLogic : MonoBehaviour {
 		Var.currentLevel++;
 		Var.deathsInLevel = 0;
 		Var.Save ();
-		GotoSpecificLevel (levels [(Var.currentLevel - 1) % levels.Length], true);
+		GotoSpecificLevel (GetLevel (Var.currentLevel), true);
 		SwitchMode (GameMode.Gameplay);
 	}
 
