@@ -128,7 +128,7 @@ namespace Play {
 			foreach (TilePiece t in The.gameLogic.tilePieces) {
 				if (!t)
 					continue;
-				string key = t.GetType ().Name + " " + t.name + " x=" + Mathf.RoundToInt (t.transform.position.x), value = null;
+				string key = t.GetType ().Name + " x=" + Mathf.RoundToInt (t.transform.position.x), value = null;
 				if (t is CrumblingPlatform c)
 					value = !c.gameObject.activeSelf ? "crashed" : !c.boxCollider.enabled ? "falling" : c.crumbling ? "crumbling" : "whole";
 				else if (t is SpikePlatform s)

@@ -1,0 +1,86 @@
+using Play;
+using UnityEngine;
+using Xunit;
+
+namespace Tests {
+
+	/// <summary> Level pieces in the levels play/ builds for them (3 and on), played with the start's input. </summary>
+	public class PieceTests {
+
+		[Fact]
+		public void LedgesAreGrabbedClimbedAndJumpedFrom () {
+			Session game = Game.Start ("--level", "3", "--click", "play@1", "--tap", "up@2.55", "--tap", "up@4.6", "--tap", "up@5.3",
+				"--tap", "up@9.5", "--tap", "up@10.5", "--tap", "up@11.5", "--tap", "up@16", "--tap", "up@17");
+			game.RunUntil (3.2f);
+			Assert.True (game.Printed ("ledge: grab Platform (half-ledge)"));
+			Assert.Equal (3.5f, The.player.transform.position.y, 2);
+			game.RunUntil (6.5f);
+			Assert.Equal (7.5f, The.player.transform.position.y, 2);
+			game.RunUntil (10.2f);
+			Assert.True (game.Printed ("ledge: grab Ledge JumpUp"));
+			game.RunUntil (12.5f);
+			Assert.True (game.Printed ("jump: Up"));
+			Assert.Equal (10f, The.player.transform.position.y, 2);
+			game.RunUntil (17.4f);
+			Assert.True (game.Printed ("ledge: grab Ledge JumpAway"));
+			Assert.Equal (Pawn.JumpType.Ledge, The.player.jumpType);
+			Assert.True (The.player.velocity.x < -5 && The.player.direction == Pawn.Direction.Left, "thrown away from the wall");
+		}
+
+		[Fact]
+		public void TrampolinesBounceUpAndSideways () {
+			Session game = Game.Start ("--level", "4", "--click", "play@1");
+			game.RunUntil (3.2f);
+			Assert.Equal (Pawn.JumpType.Trampoline, The.player.jumpType);
+			Assert.True (The.player.transform.position.y > 4, "bounced high");
+			game.RunUntil (6.15f);
+			Assert.Equal (Pawn.JumpType.Trampoline, The.player.jumpType);
+			Assert.True (The.player.velocity.x < -5, "thrown sideways");
+		}
+
+		[Fact]
+		public void WallsStopAndBounce () {
+			Session game = Game.Start ("--level", "5", "--click", "play@1");
+			game.RunUntil (3.5f);
+			Assert.True (game.Printed ("wall: bounce"));
+			Assert.True (The.player.velocity.x < 0 || The.player.grounded);
+			game.RunUntil (5);
+			Assert.True (game.Printed ("wall: stop"));
+			Assert.Equal (Pawn.State.Standing, The.player.state);
+			Assert.Equal (21.4f, The.player.transform.position.x, 1);
+		}
+
+		[Fact]
+		public void CrumblingPlatformFallsAndSpikesKillThenRestartPutsThemBack () {
+			Session game = Game.Start ("--level", "6", "--click", "play@1", "--click", "revive-cancel@7");
+			game.RunUntil (5);
+			foreach (string line in new[] { "CrumblingPlatform x=11: crumbling", "CrumblingPlatform x=11: falling", "CrumblingPlatform x=11: crashed", "SpikePlatform x=25: spikes up" })
+				Assert.True (game.Printed (line), line);
+			Assert.Equal (Pawn.DeathType.Spikes, The.player.deathType);
+			game.RunUntil (7.2f);
+			CrumblingPlatform crumbling = Object.FindObjectOfType<CrumblingPlatform> ();
+			Assert.True (crumbling.gameObject.activeSelf && crumbling.boxCollider.enabled && !crumbling.crumbling);
+			Assert.False (Object.FindObjectOfType<SpikePlatform> ().spiked);
+			Assert.True (The.player.alive);
+		}
+
+		[Fact]
+		public void PressurePlateWorksGatesAndBlocks () {
+			Session game = Game.Start ("--level", "7", "--click", "play@1");
+			game.RunUntil (3.2f);
+			foreach (string line in new[] { "PressurePlate x=5: pressed", "Gate x=2: closed", "Gate x=14: open", "Block x=21: moving" })
+				Assert.True (game.Printed (line), line);
+			Assert.True (Object.FindObjectOfType<Trap> ().activated);
+			Assert.False (game.Printed ("Block x=38: moving"), "the sliding block waits for the player");
+			game.RunUntil (8);
+			Assert.True (game.Printed ("Block x=38: moving"));
+			Assert.Equal (0, The.player.transform.position.y, 2);
+			Assert.Equal (54.9f, The.player.transform.position.x, 1);
+			Assert.Equal (Pawn.State.Standing, The.player.state);
+			The.gameLogic.CancelRevive ();
+			game.RunUntil (8.1f);
+			Assert.False (Object.FindObjectOfType<PressurePlate> ().pressed);
+			Assert.False (Object.FindObjectOfType<Trap> ().activated);
+		}
+	}
+}
