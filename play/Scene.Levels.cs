@@ -107,6 +107,8 @@ namespace Play {
 			patterns.Add (end);
 
 			PiecePatterns (patterns);
+			TrapPatterns (patterns);
+			BuildingPatterns (patterns);
 			return patterns.ToArray ();
 		}
 
@@ -125,6 +127,8 @@ namespace Play {
 			levels.Add (NewLevel ("Level 1", environments [0], new string[] { "Start", "StepUp" }, "End"));
 			levels.Add (NewLevel ("Level 2", environments [1], new string[] { "Start", "Gap" }, "End"));
 			PieceLevels (levels, environments);
+			TrapLevels (levels, environments);
+			BuildingLevels (levels, environments);
 			return levels.ToArray ();
 		}
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Play {
 
 	/// <summary> The host's part: plays frames of the built scene with the user's timed input and prints what it can read of the game's state. </summary>
-	public class Session {
+	public partial class Session {
 
 		public class Hold {
 			public string key;
@@ -107,6 +107,8 @@ namespace Play {
 			Watch ("door", The.finishDoor && The.finishDoor.anim.GetBool ("Open") ? "open" : "closed");
 			Watch ("cutscene", The.gameLogic.cutscene.ToString ());
 			Pieces (player);
+			TrapLines (player);
+			BuildingLines (player);
 			if (Time.time + 0.0001f >= nextReport) {
 				nextReport += 0.5f;
 				print (Stamp () + string.Format (CultureInfo.InvariantCulture, "{0} x={1:0.00} y={2:0.00} state={3} v=({4:0.0},{5:0.0}) alive={6}",
