@@ -113,6 +113,9 @@ namespace Play {
 				else if (field.FieldType == typeof (GoreEffect))
 					field.SetValue (resources.prefabs, Effect<GoreEffect> (field.Name));
 			}
+			// The damage effect holds two particle systems: its two colours (Pawn.Death)
+			GameEffect damage = resources.prefabs.damageEffect;
+			damage.particleSystems = new ParticleSystem[] { damage.particleSystems [0], New ("Particles2", damage.transform).AddComponent<ParticleSystem> () };
 			resources.prefabs.basicPlatform = PlatformPrefab<Platform> ("BasicPlatform");
 			resources.prefabs.pressurePlate = PressurePlatePrefab ();
 			resources.prefabs.crumblingPlatform = CrumblingPlatformPrefab ();
