@@ -100,13 +100,11 @@ namespace Tests {
 			game.Frame ();
 			Level level = Goto ("Building");
 			game.Frame ();
-			// Seeds as GameLogic gives them: a seed and a difficulty per pattern, from the level number
+			// Seeds as GameLogic gives them: a seed per pattern, from the level number
 			System.Random random = new System.Random (Var.currentLevel);
 			int[] seeds = new int[3];
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < 3; i++)
 				seeds [i] = random.Next (1, 1000);
-				random.Next (2, 3);
-			}
 
 			Pattern extending = PatternOf ("Extending");
 			int count = Mathf.Max (2, seeds [0] % 6);
@@ -162,11 +160,10 @@ namespace Tests {
 			List<Pattern> picked = patterns.GetRange (1, patterns.Count - 2);
 			Assert.NotEmpty (picked);
 			Assert.All (picked, p => Assert.InRange (p.difficulty, 4, 5));
-			float length = 0;
-			foreach (Pattern pattern in patterns.GetRange (0, patterns.Count - 2))
-				length += The.gameLogic.GetPatternByName (pattern.name).GetEndPoint (-1).x;
-			Assert.True (length < level.length, "one more pattern was needed");
-			Assert.True (length + The.gameLogic.GetPatternByName (picked.Last ().name).GetEndPoint (-1).x >= level.length);
+			// Built lengths, middle pieces included
+			float beforeLastPick = patterns [patterns.Count - 2].transform.position.x;
+			Assert.True (beforeLastPick < level.length, "one more pattern was needed");
+			Assert.True (patterns [patterns.Count - 1].transform.position.x >= level.length);
 			Assert.True (game.Printed ("built: Random, Random level, difficulty 4-5, length 100"));
 			foreach (Pattern pattern in picked.Where (p => p.name == "Props"))
 				Assert.True (pattern.environmentContent.ruins.activeSelf);

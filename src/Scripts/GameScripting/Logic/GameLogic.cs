@@ -105,25 +105,28 @@ public class GameLogic : MonoBehaviour {
 		SwitchMode (GameMode.Gameplay);
 	}
 
-	List<Pattern> GetLevelPatterns (Level level, System.Random random) {
+	/// <summary> The level's patterns, each with the seed it is built by, so that the length counts the middle pieces it will have. </summary>
+	List<Pattern> GetLevelPatterns (Level level, System.Random random, List<int> seeds) {
 		List<Pattern> result = new List<Pattern> ();
 		float length = 0;
-		foreach (string patternName in level.startPatterns) {
-			result.Add (GetPatternByName (patternName));
-			length += result [result.Count - 1].GetEndPoint (-1).x;
-		}
+		foreach (string patternName in level.startPatterns)
+			length += AddPattern (result, seeds, GetPatternByName (patternName), random);
 		if (level.progressionType == Level.ProgressionType.Random) {
 			List<Pattern> fitting = new List<Pattern> ();
 			foreach (Pattern pattern in patterns)
 				if (pattern.difficulty >= level.minDifficulty && pattern.difficulty <= level.maxDifficulty && pattern.name != level.endPattern && System.Array.IndexOf (level.startPatterns, pattern.name) < 0)
 					fitting.Add (pattern);
-			while (fitting.Count > 0 && length < level.length) {
-				result.Add (fitting [random.Next (fitting.Count)]);
-				length += result [result.Count - 1].GetEndPoint (-1).x;
-			}
+			while (fitting.Count > 0 && length < level.length)
+				length += AddPattern (result, seeds, fitting [random.Next (fitting.Count)], random);
 		}
-		result.Add (GetPatternByName (level.endPattern));
+		AddPattern (result, seeds, GetPatternByName (level.endPattern), random);
 		return result;
+	}
+
+	float AddPattern (List<Pattern> result, List<int> seeds, Pattern pattern, System.Random random) {
+		result.Add (pattern);
+		seeds.Add (random.Next (1, 1000));
+		return pattern.GetEndPoint (seeds [seeds.Count - 1]).x;
 	}
 
 	void BuildLevel () {
@@ -146,11 +149,13 @@ public class GameLogic : MonoBehaviour {
 		levelHolder = new GameObject ("Level " + Var.currentLevel);
 		System.Random random = new System.Random (Var.currentLevel);
 		Vector3 position = Vector3.zero;
-		foreach (Pattern prefab in GetLevelPatterns (currentLevel, random)) {
-			Pattern pattern = Instantiate (prefab, position, Quaternion.identity);
-			pattern.name = prefab.name;
+		List<int> seeds = new List<int> ();
+		List<Pattern> prefabs = GetLevelPatterns (currentLevel, random, seeds);
+		for (int i = 0; i < prefabs.Count; i++) {
+			Pattern pattern = Instantiate (prefabs [i], position, Quaternion.identity);
+			pattern.name = prefabs [i].name;
 			pattern.transform.SetParent (levelHolder.transform);
-			pattern.Generate (random.Next (1, 1000), random.Next (currentLevel.minDifficulty, currentLevel.maxDifficulty + 1));
+			pattern.Generate (seeds [i], random.Next (currentLevel.minDifficulty, currentLevel.maxDifficulty + 1));
 			if (pattern.isPuzzle)
 				currentPuzzleAmount++;
 			enemies.AddRange (pattern.enemies);
