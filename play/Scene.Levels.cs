@@ -49,26 +49,6 @@ namespace Play {
 			return Tile<T> (name, go.transform, 0, 0);
 		}
 
-		static PressurePlate PressurePlatePrefab () {
-			return PlatformPrefab<PressurePlate> ("PressurePlate");
-		}
-
-		static CrumblingPlatform CrumblingPlatformPrefab () {
-			CrumblingPlatform platform = PlatformPrefab<CrumblingPlatform> ("CrumblingPlatform");
-			platform.crumbleParticles = New ("Particles", platform.transform).AddComponent<ParticleSystem> ();
-			return platform;
-		}
-
-		static SpikePlatform SpikePlatformPrefab () {
-			SpikePlatform platform = PlatformPrefab<SpikePlatform> ("SpikePlatform");
-			platform.spikeCollider = New ("Spikes", platform.transform, 0, 0.75f).AddComponent<BoxCollider> ();
-			platform.spikeCollider.size = new Vector3 (2, 1.5f, 4);
-			platform.spikeCenter = platform.spikeCollider.transform;
-			platform.modelObject = Model ("SpikeModel", platform.transform).gameObject;
-			platform.rends = new MeshRenderer[] { platform.modelObject.GetComponent<MeshRenderer> () };
-			return platform;
-		}
-
 		static FinishDoor Door (Transform parent, float x, float top) {
 			GameObject go = New ("FinishDoor", parent, x, top);
 			FinishDoor door = go.AddComponent<FinishDoor> ();

@@ -117,9 +117,9 @@ namespace Play {
 			GameEffect damage = resources.prefabs.damageEffect;
 			damage.particleSystems = new ParticleSystem[] { damage.particleSystems [0], New ("Particles2", damage.transform).AddComponent<ParticleSystem> () };
 			resources.prefabs.basicPlatform = PlatformPrefab<Platform> ("BasicPlatform");
-			resources.prefabs.pressurePlate = PressurePlatePrefab ();
-			resources.prefabs.crumblingPlatform = CrumblingPlatformPrefab ();
-			resources.prefabs.spikePlatform = SpikePlatformPrefab ();
+			resources.prefabs.pressurePlate = PlatformPrefab<PressurePlate> ("PressurePlate");
+			resources.prefabs.crumblingPlatform = CrumblingAt (NewPrefab ("CrumblingPlatform").transform, 0, 0);
+			resources.prefabs.spikePlatform = SpikesAt (NewPrefab ("SpikePlatform").transform, 0, 0);
 			resources.prefabs.uiPawnDummy = DummyPrefab ();
 			resources.weapons = new Weapon[] { WeaponPrefab ("Sword"), WeaponPrefab ("Axe") };
 			resources.skinElemnets = BuildSkins ();
