@@ -89,6 +89,14 @@ namespace Play {
 			PiecePatterns (patterns);
 			TrapPatterns (patterns);
 			BuildingPatterns (patterns);
+
+			// Spikes on an upper floor that ends before them: they rise as the runner nears and lower once it has dropped below
+			Pattern spikesPast = NewPattern ("SpikesPast", 48, -8);
+			Ground (spikesPast.transform, 0, 16, 0);
+			BlockOf<Block> ("Block", spikesPast.transform, 26, 28, -0.4f, 2);
+			SpikesAt (spikesPast.transform, 27, 0).activationRadius = 12;
+			Ground (spikesPast.transform, 16, 48, -8);
+			patterns.Add (spikesPast);
 			return patterns.ToArray ();
 		}
 
@@ -109,6 +117,7 @@ namespace Play {
 			PieceLevels (levels, environments);
 			TrapLevels (levels, environments);
 			BuildingLevels (levels, environments);
+			levels.Add (NewLevel ("Spikes past", environments [3], new string[] { "SpikesPast" }, "End"));
 			return levels.ToArray ();
 		}
 	}

@@ -65,6 +65,18 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void SpikesRiseAsTheRunnerNearsAndLowerOnceItIsBelow () {
+			Session game = Game.Start ("--level", "15", "--click", "play@1");
+			game.RunUntil (3.2f);
+			SpikePlatform spikes = Object.FindObjectOfType<SpikePlatform> ();
+			Assert.True (spikes.spiked);
+			game.RunUntil (4.5f);
+			Assert.False (spikes.spiked);
+			Assert.True (The.player.alive);
+			Assert.True (The.player.transform.position.x > spikes.transform.position.x, "the runner passed under them");
+		}
+
+		[Fact]
 		public void PressurePlateWorksGatesAndBlocks () {
 			Session game = Game.Start ("--level", "7", "--click", "play@1");
 			game.RunUntil (3.2f);
