@@ -40,7 +40,6 @@ namespace UnityEngine {
 			triggers [name] = true;
 			Fire (name, 0);
 		}
-		public void ResetTrigger (string name) { triggers.Remove (name); }
 		public void Play (string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) {
 			if (stateName != currentState || !float.IsNegativeInfinity (normalizedTime))
 				EnterState (stateName);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Time, Input, Screen, Application, PlayerPrefs, Debug, Gizmos, settings); not Unity's code.
+// Stand-in for the Unity engine (Time, Input, Screen, Application, PlayerPrefs, Gizmos, settings); not Unity's code.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,37 +11,21 @@ namespace UnityEngine {
 		public static float time => (float) (Host.inFixed ? Host.fixedTime : Host.time);
 		public static float deltaTime => Host.inFixed ? fixedDeltaTime : Host.deltaTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => (float) Host.fixedTime;
-		public static float unscaledTime => (float) Host.unscaledTime;
-		public static float unscaledDeltaTime => Host.unscaledDeltaTime;
-		public static float realtimeSinceStartup => (float) Host.unscaledTime;
-		public static float timeScale { get; set; } = 1;
-		public static int frameCount => Host.frameCount;
 	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch {
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input {
-		static HashSet<KeyCode> next = new HashSet<KeyCode> (), now = new HashSet<KeyCode> (), before = new HashSet<KeyCode> ();
-		static bool[] mouseNext = new bool[3], mouseNow = new bool[3], mouseBefore = new bool[3];
-		static Touch[] touchList = new Touch[0];
+		static HashSet<KeyCode> next = new HashSet<KeyCode> (), now = new HashSet<KeyCode> ();
+		static bool[] mouseNext = new bool[3], mouseNow = new bool[3];
 
-		public static Vector3 mousePosition { get; set; }
 		public static bool GetKey (KeyCode key) => now.Contains (key);
-		public static bool GetKeyDown (KeyCode key) => now.Contains (key) && !before.Contains (key);
-		public static bool GetKeyUp (KeyCode key) => !now.Contains (key) && before.Contains (key);
 		public static bool GetMouseButton (int button) => mouseNow [button];
-		public static bool GetMouseButtonDown (int button) => mouseNow [button] && !mouseBefore [button];
-		public static bool GetMouseButtonUp (int button) => !mouseNow [button] && mouseBefore [button];
-		public static Touch[] touches => (Touch[]) touchList.Clone ();
-		public static int touchCount => touchList.Length;
-		public static Touch GetTouch (int index) => touchList [index];
+		// The host sets no touches.
+		public static Touch[] touches => new Touch[0];
 
 		// Host side: the state set here is seen from the next frame on.
 		public static void SetKey (KeyCode key, bool down) {
@@ -51,29 +35,21 @@ namespace UnityEngine {
 				next.Remove (key);
 		}
 		public static void SetMouseButton (int button, bool down) { mouseNext [button] = down; }
-		public static void SetTouches (Touch[] touches) { touchList = touches ?? new Touch[0]; }
 
 		internal static void NextFrame () {
-			before = now;
 			now = new HashSet<KeyCode> (next);
-			mouseBefore = mouseNow;
 			mouseNow = (bool[]) mouseNext.Clone ();
 		}
 		internal static void Clear () {
 			next.Clear ();
 			now.Clear ();
-			before.Clear ();
 			mouseNext = new bool[3];
 			mouseNow = new bool[3];
-			mouseBefore = new bool[3];
-			touchList = new Touch[0];
-			mousePosition = Vector3.zero;
 		}
 	}
 
 	public enum KeyCode {
-		None = 0, Return = 13, Escape = 27, Space = 32,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		X = 120, Z = 122,
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4,
 		JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9,
@@ -86,15 +62,13 @@ namespace UnityEngine {
 		public static int height { get; set; } = 1920;
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application {
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
-		public static int targetFrameRate { get; set; } = -1;
 		// A desktop host: answers a local network; settable for the host. No network call.
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static void Quit () { }
 	}
 
 	// Key/value store kept in memory and written to filePath by Save: one "type<TAB>key<TAB>value" a line.
@@ -124,14 +98,9 @@ namespace UnityEngine {
 			}
 		}
 		public static int GetInt (string key, int defaultValue = 0) => data.TryGetValue (key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat (string key, float defaultValue = 0f) => data.TryGetValue (key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString (string key, string defaultValue = "") => data.TryGetValue (key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt (string key, int value) { data [key] = value; }
-		public static void SetFloat (string key, float value) { data [key] = value; }
 		public static void SetString (string key, string value) { data [key] = value ?? ""; }
-		public static bool HasKey (string key) => data.ContainsKey (key);
-		public static void DeleteKey (string key) { data.Remove (key); }
-		public static void DeleteAll () { data.Clear (); }
 		public static void Save () {
 			if (path == null)
 				return;
@@ -162,14 +131,6 @@ namespace UnityEngine {
 		}
 	}
 
-	// Prints nothing.
-	public static class Debug {
-		public static void Log (object message) { }
-		public static void Log (object message, Object context) { }
-		public static void LogWarning (object message) { }
-		public static void LogError (object message) { }
-	}
-
 	public static class Gizmos {
 		public static Color color { get; set; } = Color.white;
 		public static void DrawCube (Vector3 center, Vector3 size) { }
@@ -190,9 +151,10 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Rendering {
-	public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+	public enum AmbientMode { Flat = 3 }
 }
 
 namespace UnityEngine.SceneManagement {
-	public static class SceneManager { }
+	// Only so that the game's `using UnityEngine.SceneManagement;` compiles: an empty namespace is not seen from another assembly.
+	static class SceneManager { }
 }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum Space { World, Self }
-
 	public sealed class GameObject : Object {
 		[NonSerialized] internal List<Component> components = new List<Component> ();
 		[NonSerialized] internal Transform m_transform;
@@ -16,7 +14,6 @@ namespace UnityEngine {
 		public int layer;
 		public bool isStatic;
 
-		public GameObject () : this ("New Game Object") { }
 		public GameObject (string name) : this (name, false, typeof (Transform)) {
 			live = true;
 		}
@@ -48,13 +45,11 @@ namespace UnityEngine {
 			active = value;
 			Host.Refresh (this);
 		}
-		public bool CompareTag (string tag) => this.tag == tag;
 
-		public T AddComponent<T> () where T : Component => (T) AddComponent (typeof (T));
-		public Component AddComponent (Type type) {
-			if (type == typeof (RectTransform))
-				return m_transform as RectTransform ?? ToRectTransform ();
-			var c = Host.Attach (this, type);
+		public T AddComponent<T> () where T : Component {
+			if (typeof (T) == typeof (RectTransform))
+				return (T) (Component) (m_transform as RectTransform ?? ToRectTransform ());
+			var c = (T) Host.Attach (this, typeof (T));
 			if (live)
 				Host.Enable (c);
 			return c;
@@ -121,8 +116,6 @@ namespace UnityEngine {
 		[NonSerialized] internal GameObject go;
 		public GameObject gameObject => go;
 		public Transform transform => go.m_transform;
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag (string tag) => go.tag == tag;
 		public T GetComponent<T> () => go.GetComponent<T> ();
 		public T[] GetComponents<T> () => go.GetComponents<T> ();
 		public T GetComponentInChildren<T> (bool includeInactive = false) => go.GetComponentInChildren<T> (includeInactive);
@@ -148,7 +141,6 @@ namespace UnityEngine {
 				}
 			}
 		}
-		public bool isActiveAndEnabled => m_Enabled && go.live;
 	}
 
 	public class MonoBehaviour : Behaviour {
@@ -159,14 +151,6 @@ namespace UnityEngine {
 			if (routine != null)
 				Host.StopCoroutines (this, routine, null);
 		}
-		public void StopCoroutine (IEnumerator routine) {
-			if (routine != null)
-				Host.StopCoroutines (this, null, routine);
-		}
-		public void StopAllCoroutines () { Host.StopCoroutines (this, null, null); }
-
-
-		public static void print (object message) { }
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -180,7 +164,6 @@ namespace UnityEngine {
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value.normalized; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler (value); } }
 		public Vector3 position {
 			get { return HasParent ? m_parent.TransformPoint (m_LocalPosition) : m_LocalPosition; }
 			set { m_LocalPosition = HasParent ? m_parent.InverseTransformPoint (value) : value; }
@@ -189,11 +172,8 @@ namespace UnityEngine {
 			get { return HasParent ? m_parent.rotation * m_LocalRotation : m_LocalRotation; }
 			set { localRotation = HasParent ? Quaternion.Inverse (m_parent.rotation) * value : value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
+		public Vector3 eulerAngles => rotation.eulerAngles;
 		public Vector3 lossyScale => HasParent ? Vector3.Scale (m_parent.lossyScale, m_LocalScale) : m_LocalScale;
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation (Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation (Vector3.up, value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation (value); } }
 
 		static Vector3 Divide (Vector3 v, Vector3 s) => new Vector3 (s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 		public Vector3 TransformPoint (Vector3 p) {
@@ -205,15 +185,8 @@ namespace UnityEngine {
 				p = m_parent.InverseTransformPoint (p);
 			return Divide (Quaternion.Inverse (m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
 		}
-		public Vector3 TransformDirection (Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection (Vector3 d) => Quaternion.Inverse (rotation) * d;
 
-		public void Translate (Vector3 translation, Space relativeTo = Space.Self) {
-			position += relativeTo == Space.Self ? TransformDirection (translation) : translation;
-		}
-		public void Translate (float x, float y, float z, Space relativeTo = Space.Self) { Translate (new Vector3 (x, y, z), relativeTo); }
-
-		public Transform parent { get { return m_parent; } set { SetParent (value, true); } }
+		public Transform parent => m_parent;
 		public void SetParent (Transform parent) { SetParent (parent, true); }
 		public void SetParent (Transform parent, bool worldPositionStays) {
 			if (ReferenceEquals (parent, null) || parent.destroyed)
@@ -234,23 +207,11 @@ namespace UnityEngine {
 			}
 			Host.Refresh (go);
 		}
-		public Transform root => HasParent ? m_parent.root : this;
-		public int childCount => children.Count;
-		public Transform GetChild (int index) => children [index];
 		public bool IsChildOf (Transform parent) {
 			for (var t = this; !ReferenceEquals (t, null); t = t.m_parent)
 				if (ReferenceEquals (t, parent))
 					return true;
 			return false;
-		}
-		public Transform Find (string n) {
-			Transform t = this;
-			foreach (var part in n.Split ('/')) {
-				t = t.children.Find (c => c.go.m_name == part);
-				if (t == null)
-					return null;
-			}
-			return t;
 		}
 		public IEnumerator GetEnumerator () {
 			for (int i = 0; i < children.Count; i++)
@@ -260,9 +221,6 @@ namespace UnityEngine {
 
 	public class RectTransform : Transform {
 		public Vector2 sizeDelta { get; set; }
-		public Vector2 anchorMin { get; set; } = new Vector2 (0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2 (0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2 (0.5f, 0.5f);
 		public Vector2 anchoredPosition {
 			get { return localPosition; }
 			set { localPosition = new Vector3 (value.x, value.y, localPosition.z); }

@@ -15,8 +15,8 @@ namespace UnityEngine {
 		internal static List<Component> specials = new List<Component> ();
 		internal static List<Coroutine> coroutines = new List<Coroutine> ();
 		static List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>> ();
-		internal static double time, unscaledTime, fixedTime;
-		internal static float deltaTime, unscaledDeltaTime;
+		internal static double time, fixedTime;
+		internal static float deltaTime;
 		internal static int frameCount;
 		internal static bool inFixed;
 		static HashSet<string> reported = new HashSet<string> ();
@@ -46,11 +46,10 @@ namespace UnityEngine {
 			coroutines.Clear ();
 			doomed.Clear ();
 			reported.Clear ();
-			time = unscaledTime = fixedTime = 0;
-			deltaTime = unscaledDeltaTime = 0;
+			time = fixedTime = 0;
+			deltaTime = 0;
 			frameCount = 0;
 			inFixed = false;
-			Time.timeScale = 1;
 			Input.Clear ();
 			Random.InitState (0);
 			PlayerPrefs.Clear ();
@@ -61,9 +60,7 @@ namespace UnityEngine {
 		// One frame in Unity's order.
 		public static void Frame () {
 			frameCount++;
-			unscaledDeltaTime = frameStep;
-			unscaledTime += frameStep;
-			deltaTime = frameStep * Time.timeScale;
+			deltaTime = frameStep;
 			time += deltaTime;
 			Input.NextFrame ();
 			RunStarts ();
@@ -264,7 +261,7 @@ namespace UnityEngine {
 		}
 
 		// ---- coroutines ----
-		// kind: 0 next frame, 1 game-time seconds, 2 real-time seconds, 3 fixed update, 4 nested coroutine.
+		// kind: 0 next frame, 1 game-time seconds, 3 fixed update, 4 nested coroutine.
 
 		internal static Coroutine StartCoroutine (MonoBehaviour m, IEnumerator routine) {
 			if (routine == null)
@@ -302,9 +299,6 @@ namespace UnityEngine {
 			if (y is WaitForSeconds s) {
 				co.kind = 1;
 				co.until = time + s.seconds;
-			} else if (y is WaitForSecondsRealtime r) {
-				co.kind = 2;
-				co.until = unscaledTime + r.seconds;
 			} else if (y is WaitForFixedUpdate)
 				co.kind = 3;
 			else if (y is Coroutine c) {
@@ -322,10 +316,9 @@ namespace UnityEngine {
 		}
 		static void Resume (int kind) {
 			foreach (var co in coroutines.ToArray ()) {
-				if (co.done || co.kind != kind && !(kind == 0 && (co.kind == 1 || co.kind == 2)))
+				if (co.done || co.kind != kind && !(kind == 0 && co.kind == 1))
 					continue;
-				bool ready = kind == 3 || co.frame < frameCount
-					&& (co.kind == 0 || co.kind == 1 && time + 1e-7 >= co.until || co.kind == 2 && unscaledTime + 1e-7 >= co.until);
+				bool ready = kind == 3 || co.frame < frameCount && (co.kind == 0 || co.kind == 1 && time + 1e-7 >= co.until);
 				if (ready && !co.owner.destroyed && co.owner.go.live)
 					Step (co);
 			}

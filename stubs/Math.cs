@@ -9,26 +9,14 @@ namespace UnityEngine {
 		public float x, y;
 		public Vector2 (float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero => new Vector2 (0, 0);
-		public static Vector2 one => new Vector2 (1, 1);
-		public static Vector2 up => new Vector2 (0, 1);
-		public static Vector2 down => new Vector2 (0, -1);
-		public static Vector2 left => new Vector2 (-1, 0);
-		public static Vector2 right => new Vector2 (1, 0);
-		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => (float) Math.Sqrt (x * x + y * y);
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize () { this = normalized; }
-		public static float Dot (Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 		public static float Distance (Vector2 a, Vector2 b) => (a - b).magnitude;
 		public static Vector2 Lerp (Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01 (t); return new Vector2 (a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 		public static Vector2 operator + (Vector2 a, Vector2 b) => new Vector2 (a.x + b.x, a.y + b.y);
 		public static Vector2 operator - (Vector2 a, Vector2 b) => new Vector2 (a.x - b.x, a.y - b.y);
-		public static Vector2 operator - (Vector2 a) => new Vector2 (-a.x, -a.y);
 		public static Vector2 operator * (Vector2 a, float d) => new Vector2 (a.x * d, a.y * d);
-		public static Vector2 operator * (float d, Vector2 a) => new Vector2 (a.x * d, a.y * d);
 		public static Vector2 operator / (Vector2 a, float d) => new Vector2 (a.x / d, a.y / d);
-		public static bool operator == (Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-		public static bool operator != (Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector2 (Vector3 v) => new Vector2 (v.x, v.y);
 		public static implicit operator Vector3 (Vector2 v) => new Vector3 (v.x, v.y, 0);
 		public override bool Equals (object o) => o is Vector2 v && x == v.x && y == v.y;
@@ -44,7 +32,6 @@ namespace UnityEngine {
 		public static Vector3 one => new Vector3 (1, 1, 1);
 		public static Vector3 up => new Vector3 (0, 1, 0);
 		public static Vector3 down => new Vector3 (0, -1, 0);
-		public static Vector3 left => new Vector3 (-1, 0, 0);
 		public static Vector3 right => new Vector3 (1, 0, 0);
 		public static Vector3 forward => new Vector3 (0, 0, 1);
 		public static Vector3 back => new Vector3 (0, 0, -1);
@@ -64,26 +51,8 @@ namespace UnityEngine {
 		public static Vector3 Min (Vector3 a, Vector3 b) => new Vector3 (Math.Min (a.x, b.x), Math.Min (a.y, b.y), Math.Min (a.z, b.z));
 		public static Vector3 Max (Vector3 a, Vector3 b) => new Vector3 (Math.Max (a.x, b.x), Math.Max (a.y, b.y), Math.Max (a.z, b.z));
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01 (t); return new Vector3 (a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
-		public static Vector3 MoveTowards (Vector3 a, Vector3 b, float maxDelta) {
-			Vector3 d = b - a;
-			float m = d.magnitude;
-			return m <= maxDelta || m == 0 ? b : a + d / m * maxDelta;
-		}
-		public static Vector3 SmoothDamp (Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed = Mathf.Infinity) {
-			float vx = velocity.x, vy = velocity.y, vz = velocity.z;
-			var r = new Vector3 (Mathf.SmoothDamp (current.x, target.x, ref vx, smoothTime, maxSpeed),
-				Mathf.SmoothDamp (current.y, target.y, ref vy, smoothTime, maxSpeed), Mathf.SmoothDamp (current.z, target.z, ref vz, smoothTime, maxSpeed));
-			velocity = new Vector3 (vx, vy, vz);
-			return r;
-		}
-		public static float Angle (Vector3 a, Vector3 b) {
-			float d = (float) Math.Sqrt (a.sqrMagnitude * b.sqrMagnitude);
-			return d < 1e-15f ? 0 : (float) Math.Acos (Mathf.Clamp (Dot (a, b) / d, -1, 1)) * Mathf.Rad2Deg;
-		}
-		public static Vector3 ClampMagnitude (Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
 		public static Vector3 operator + (Vector3 a, Vector3 b) => new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator - (Vector3 a, Vector3 b) => new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator - (Vector3 a) => new Vector3 (-a.x, -a.y, -a.z);
 		public static Vector3 operator * (Vector3 a, float d) => new Vector3 (a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator * (float d, Vector3 a) => new Vector3 (a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator / (Vector3 a, float d) => new Vector3 (a.x / d, a.y / d, a.z / d);
@@ -92,13 +61,6 @@ namespace UnityEngine {
 		public override bool Equals (object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode () => x.GetHashCode () ^ (y.GetHashCode () << 2) ^ (z.GetHashCode () >> 2);
 		public override string ToString () => "(" + Mathf.F (x) + ", " + Mathf.F (y) + ", " + Mathf.F (z) + ")";
-	}
-
-	public struct Vector4 {
-		public float x, y, z, w;
-		public Vector4 (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public static implicit operator Vector4 (Vector3 v) => new Vector4 (v.x, v.y, v.z, 0);
-		public static implicit operator Vector3 (Vector4 v) => new Vector3 (v.x, v.y, v.z);
 	}
 
 	public struct Quaternion {
@@ -114,7 +76,6 @@ namespace UnityEngine {
 		}
 		// Unity order: z, then x, then y.
 		public static Quaternion Euler (float x, float y, float z) => AngleAxis (y, Vector3.up) * AngleAxis (x, Vector3.right) * AngleAxis (z, Vector3.forward);
-		public static Quaternion Euler (Vector3 e) => Euler (e.x, e.y, e.z);
 		public Vector3 eulerAngles {
 			get {
 				float r12 = 2 * (y * z - w * x);
@@ -130,7 +91,6 @@ namespace UnityEngine {
 				}
 				return new Vector3 (Mathf.Repeat (ex * Mathf.Rad2Deg, 360), Mathf.Repeat (ey * Mathf.Rad2Deg, 360), Mathf.Repeat (ez * Mathf.Rad2Deg, 360));
 			}
-			set { this = Euler (value); }
 		}
 		public Quaternion normalized {
 			get {
@@ -188,19 +148,6 @@ namespace UnityEngine {
 				b = new Quaternion (-b.x, -b.y, -b.z, -b.w);
 			return new Quaternion (a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
 		}
-		public static Quaternion Slerp (Quaternion a, Quaternion b, float t) {
-			t = Mathf.Clamp01 (t);
-			float d = Dot (a, b);
-			if (d < 0) {
-				d = -d;
-				b = new Quaternion (-b.x, -b.y, -b.z, -b.w);
-			}
-			if (d > 0.9995f)
-				return Lerp (a, b, t);
-			double th = Math.Acos (d), s = Math.Sin (th);
-			float wa = (float) (Math.Sin ((1 - t) * th) / s), wb = (float) (Math.Sin (t * th) / s);
-			return new Quaternion (a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-		}
 		public static Quaternion operator * (Quaternion a, Quaternion b) => new Quaternion (
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
 			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -211,8 +158,6 @@ namespace UnityEngine {
 			Vector3 t = 2 * Vector3.Cross (u, v);
 			return v + q.w * t + Vector3.Cross (u, t);
 		}
-		public static bool operator == (Quaternion a, Quaternion b) => Dot (a, b) > 0.999999f;
-		public static bool operator != (Quaternion a, Quaternion b) => !(a == b);
 		public override bool Equals (object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
 		public override int GetHashCode () => x.GetHashCode () ^ (y.GetHashCode () << 2) ^ (z.GetHashCode () >> 2) ^ (w.GetHashCode () >> 1);
 		public override string ToString () => "(" + Mathf.F (x) + ", " + Mathf.F (y) + ", " + Mathf.F (z) + ", " + Mathf.F (w) + ")";
@@ -228,42 +173,24 @@ namespace UnityEngine {
 		public static Color green => new Color (0, 1, 0);
 		public static Color blue => new Color (0, 0, 1);
 		public static Color yellow => new Color (1, 0.92156863f, 0.015686275f);
-		public static Color gray => new Color (0.5f, 0.5f, 0.5f);
-		public static Color clear => new Color (0, 0, 0, 0);
 		public static Color Lerp (Color x, Color y, float t) {
 			t = Mathf.Clamp01 (t);
 			return new Color (x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
 		}
 		public static Color operator * (Color c, float d) => new Color (c.r * d, c.g * d, c.b * d, c.a * d);
-		public static bool operator == (Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-		public static bool operator != (Color x, Color y) => !(x == y);
-		public static implicit operator Vector4 (Color c) => new Vector4 (c.r, c.g, c.b, c.a);
-		public static implicit operator Color (Vector4 v) => new Color (v.x, v.y, v.z, v.w);
-		public override bool Equals (object o) => o is Color c && this == c;
+		public override bool Equals (object o) => o is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
 		public override int GetHashCode () => r.GetHashCode () ^ (g.GetHashCode () << 2) ^ (b.GetHashCode () >> 2) ^ (a.GetHashCode () >> 1);
 		public override string ToString () => "RGBA(" + string.Join (", ", new[] { r, g, b, a }.Select (f => f.ToString ("F3", CultureInfo.InvariantCulture))) + ")";
-	}
-
-	public struct Color32 {
-		public byte r, g, b, a;
-		public Color32 (byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		static byte B (float f) => (byte) Math.Round (Mathf.Clamp01 (f) * 255);
-		public static implicit operator Color32 (Color c) => new Color32 (B (c.r), B (c.g), B (c.b), B (c.a));
-		public static implicit operator Color (Color32 c) => new Color (c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 	}
 
 	public struct Mathf {
 		public const float PI = (float) Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public static readonly float Epsilon = float.Epsilon;
 		internal static string F (float f) => f.ToString ("F1", CultureInfo.InvariantCulture);
 		public static float Abs (float f) => Math.Abs (f);
-		public static int Abs (int i) => Math.Abs (i);
 		public static float Min (float a, float b) => a < b ? a : b;
-		public static int Min (int a, int b) => a < b ? a : b;
 		public static float Max (float a, float b) => a > b ? a : b;
 		public static int Max (int a, int b) => a > b ? a : b;
 		public static float Clamp (float v, float min, float max) => v < min ? min : v > max ? max : v;
@@ -274,39 +201,15 @@ namespace UnityEngine {
 		public static float Repeat (float t, float length) => Clamp (t - Floor (t / length) * length, 0, length);
 		public static float DeltaAngle (float a, float b) { float d = Repeat (b - a, 360); return d > 180 ? d - 360 : d; }
 		public static float LerpAngle (float a, float b, float t) => a + DeltaAngle (a, b) * Clamp01 (t);
-		public static float MoveTowards (float a, float b, float maxDelta) => Abs (b - a) <= maxDelta ? b : a + Sign (b - a) * maxDelta;
-		// Critically damped spring (series approximation of exp).
-		public static float SmoothDamp (float current, float target, ref float velocity, float smoothTime, float maxSpeed = Infinity) {
-			float deltaTime = Time.deltaTime;
-			smoothTime = Max (0.0001f, smoothTime);
-			float omega = 2f / smoothTime, x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float maxChange = maxSpeed * smoothTime;
-			float change = Clamp (current - target, -maxChange, maxChange);
-			float goal = target;
-			target = current - change;
-			float temp = (velocity + omega * change) * deltaTime;
-			velocity = (velocity - omega * temp) * exp;
-			float result = target + (change + temp) * exp;
-			if (goal - current > 0 == result > goal) {
-				result = goal;
-				velocity = deltaTime > 0 ? (result - goal) / deltaTime : 0;
-			}
-			return result;
-		}
 		public static bool Approximately (float a, float b) => Abs (b - a) < Max (1e-6f * Max (Abs (a), Abs (b)), 1.1e-44f);
 		public static float Sign (float f) => f >= 0 ? 1 : -1;
 		public static float Sin (float f) => (float) Math.Sin (f);
 		public static float Cos (float f) => (float) Math.Cos (f);
 		public static float Tan (float f) => (float) Math.Tan (f);
-		public static float Atan2 (float y, float x) => (float) Math.Atan2 (y, x);
 		public static float Sqrt (float f) => (float) Math.Sqrt (f);
 		public static float Pow (float f, float p) => (float) Math.Pow (f, p);
 		public static float Floor (float f) => (float) Math.Floor (f);
-		public static float Ceil (float f) => (float) Math.Ceiling (f);
-		public static float Round (float f) => (float) Math.Round (f);
 		public static int FloorToInt (float f) => (int) Math.Floor (f);
-		public static int CeilToInt (float f) => (int) Math.Ceiling (f);
 		public static int RoundToInt (float f) => (int) Math.Round (f);
 	}
 
@@ -346,7 +249,6 @@ namespace UnityEngine {
 	public struct Bounds {
 		public Vector3 center, extents;
 		public Bounds (Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size { get { return extents * 2; } set { extents = value * 0.5f; } }
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
 		public bool Contains (Vector3 p) {
@@ -364,8 +266,8 @@ namespace UnityEngine {
 	public struct Ray {
 		Vector3 o, d;
 		public Ray (Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-		public Vector3 origin { get { return o; } set { o = value; } }
-		public Vector3 direction { get { return d; } set { d = value.normalized; } }
+		public Vector3 origin => o;
+		public Vector3 direction => d;
 		public Vector3 GetPoint (float distance) => o + d * distance;
 	}
 
@@ -387,7 +289,6 @@ namespace UnityEngine {
 
 	public struct LayerMask {
 		int mask;
-		public int value { get { return mask; } set { mask = value; } }
 		public static implicit operator int (LayerMask m) => m.mask;
 		public static implicit operator LayerMask (int i) => new LayerMask { mask = i };
 	}
@@ -395,10 +296,7 @@ namespace UnityEngine {
 	[Serializable]
 	public struct Keyframe {
 		public float time, value, inTangent, outTangent;
-		public Keyframe (float time, float value) : this (time, value, 0, 0) { }
-		public Keyframe (float time, float value, float inTangent, float outTangent) {
-			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-		}
+		public Keyframe (float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
 	}
 
 	// Hermite curve through its keys, clamped outside them.
@@ -406,11 +304,6 @@ namespace UnityEngine {
 	public class AnimationCurve {
 		public Keyframe[] keys;
 		public AnimationCurve (params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-		public AnimationCurve () : this (new Keyframe[0]) { }
-		public static AnimationCurve Linear (float t0, float v0, float t1, float v1) {
-			float s = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0;
-			return new AnimationCurve (new Keyframe (t0, v0, 0, s), new Keyframe (t1, v1, s, 0));
-		}
 		public static AnimationCurve EaseInOut (float t0, float v0, float t1, float v1) => new AnimationCurve (new Keyframe (t0, v0), new Keyframe (t1, v1));
 		public float Evaluate (float t) {
 			int n = keys.Length;

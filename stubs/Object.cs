@@ -15,7 +15,6 @@ namespace UnityEngine {
 			get { return this is Component c ? c.gameObject.m_name : m_name; }
 			set { if (this is Component c) c.gameObject.m_name = value; else m_name = value; }
 		}
-		public int GetInstanceID () => id;
 
 		static bool Dead (Object o) => ReferenceEquals (o, null) || o.destroyed;
 		public static bool operator == (Object a, Object b) {
@@ -31,16 +30,8 @@ namespace UnityEngine {
 		public static void Destroy (Object obj, float t = 0f) { Host.Destroy (obj, t); }
 		public static void DestroyImmediate (Object obj) { Host.DestroyNow (obj); }
 		
-		public static Object Instantiate (Object original) => Host.Clone (original, null, false, default (Vector3), default (Quaternion), false);
-		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation) => Host.Clone (original, null, true, position, rotation, false);
-		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation, Transform parent) => Host.Clone (original, parent, true, position, rotation, false);
-		public static Object Instantiate (Object original, Transform parent) => Host.Clone (original, parent, false, default (Vector3), default (Quaternion), false);
-		public static Object Instantiate (Object original, Transform parent, bool instantiateInWorldSpace) => Host.Clone (original, parent, false, default (Vector3), default (Quaternion), instantiateInWorldSpace);
-		public static T Instantiate<T> (T original) where T : Object => (T) Instantiate ((Object) original);
-		public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation) where T : Object => (T) Instantiate ((Object) original, position, rotation);
-		public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T) Instantiate ((Object) original, position, rotation, parent);
-		public static T Instantiate<T> (T original, Transform parent) where T : Object => (T) Instantiate ((Object) original, parent);
-		public static T Instantiate<T> (T original, Transform parent, bool worldPositionStays) where T : Object => (T) Instantiate ((Object) original, parent, worldPositionStays);
+		public static T Instantiate<T> (T original) where T : Object => (T) Host.Clone (original, null, false, default (Vector3), default (Quaternion), false);
+		public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation) where T : Object => (T) Host.Clone (original, null, true, position, rotation, false);
 
 		public static T FindObjectOfType<T> () where T : Object {
 			var all = FindObjectsOfType<T> ();
@@ -62,9 +53,8 @@ namespace UnityEngine {
 	}
 
 	public class ScriptableObject : Object {
-		public static T CreateInstance<T> () where T : ScriptableObject => (T) CreateInstance (typeof (T));
-		public static ScriptableObject CreateInstance (Type type) {
-			var o = (ScriptableObject) Activator.CreateInstance (type, true);
+		public static T CreateInstance<T> () where T : ScriptableObject {
+			var o = (T) Activator.CreateInstance (typeof (T), true);
 			Host.Send (o, "Awake");
 			Host.Send (o, "OnEnable");
 			return o;
@@ -81,27 +71,17 @@ namespace UnityEngine {
 			Host.CopyFields (source, this, null);
 			m_name = source.m_name;
 		}
-		public Color color { get { return GetColor ("_Color"); } set { SetColor ("_Color", value); } }
 		public void SetColor (string name, Color value) { colors [name] = value; }
-		public Color GetColor (string name) => colors.TryGetValue (name, out var c) ? c : Color.white;
 		public void SetFloat (string name, float value) { floats [name] = value; }
-		public float GetFloat (string name) => floats.TryGetValue (name, out var f) ? f : 0;
 	}
-
-	public class Texture : Object { }
 
 	public class Sprite : Object { }
 
 	public class AudioClip : Object {
-		public float length { get; private set; }
-		public static AudioClip Create (string name, int lengthSamples, int channels, int frequency, bool stream) {
-			return new AudioClip { m_name = name, length = (float) lengthSamples / frequency };
-		}
+		public float length { get; }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
 		internal Coroutine waiter;
@@ -110,17 +90,12 @@ namespace UnityEngine {
 		internal double until;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal float seconds;
 		public WaitForSeconds (float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public class WaitForSecondsRealtime : YieldInstruction {
-		internal float seconds;
-		public WaitForSecondsRealtime (float time) { seconds = time; }
-	}
+	public sealed class WaitForFixedUpdate { }
 
 	[AttributeUsage (AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
@@ -133,13 +108,11 @@ namespace UnityEngine {
 
 	[AttributeUsage (AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 	public class HeaderAttribute : PropertyAttribute {
-		public readonly string header;
-		public HeaderAttribute (string header) { this.header = header; }
+		public HeaderAttribute (string header) { }
 	}
 
 	public sealed class RangeAttribute : PropertyAttribute {
-		public readonly float min, max;
-		public RangeAttribute (float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute (float min, float max) { }
 	}
 
 	[AttributeUsage (AttributeTargets.Class)]

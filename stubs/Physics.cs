@@ -4,12 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-
 	public class Collider : Component {
 		bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-				public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody> ();
 		public virtual Bounds bounds => new Bounds (transform.position, Vector3.zero);
 	}
 
@@ -28,50 +25,31 @@ namespace UnityEngine {
 		}
 	}
 
-	public class CapsuleCollider : Collider {
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2;
-	}
+	public class CapsuleCollider : Collider { }
 
-	public class MeshCollider : Collider {
-		public Mesh sharedMesh { get; set; }
-	}
+	public class MeshCollider : Collider { }
 
 	public struct RaycastHit {
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
-	// Not kinematic: each physics step velocity += gravity * dt (if useGravity), position += velocity * dt. No collisions.
+	// Not kinematic: each physics step velocity += gravity * dt, position += velocity * dt. No collisions.
 	public class Rigidbody : Component {
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public float mass { get; set; } = 1;
-		public void AddForce (Vector3 force, ForceMode mode = ForceMode.Force) {
-			if (isKinematic)
-				return;
-			if (mode == ForceMode.Force || mode == ForceMode.Impulse)
-				force /= mass;
-			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
-		}
 		internal void Step (float dt) {
 			if (isKinematic)
 				return;
-			if (useGravity)
-				velocity += Physics.gravity * dt;
+			velocity += Physics.gravity * dt;
 			transform.position += velocity * dt;
 		}
 	}
 
 	public static class Physics {
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3 (0, -9.81f, 0);
 
 		public static bool Raycast (Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
@@ -107,7 +85,6 @@ namespace UnityEngine {
 			Vector3 o = t.InverseTransformPoint (origin), v = t.InverseTransformPoint (origin + d) - o;
 			Vector3 lo = b.center - b.size * 0.5f, hi = b.center + b.size * 0.5f;
 			float near = float.NegativeInfinity, far = float.PositiveInfinity;
-			int axis = 0;
 			for (int i = 0; i < 3; i++) {
 				if (Math.Abs (v [i]) < 1e-9f) {
 					if (o [i] < lo [i] || o [i] > hi [i])
@@ -120,17 +97,12 @@ namespace UnityEngine {
 					a = c;
 					c = s;
 				}
-				if (a > near) {
-					near = a;
-					axis = i;
-				}
+				near = Math.Max (near, a);
 				far = Math.Min (far, c);
 			}
 			if (near > far || near < 0 || near > maxDistance)
 				return false;
-			var n = Vector3.zero;
-			n [axis] = v [axis] > 0 ? -1 : 1;
-			hit = new RaycastHit { point = origin + d * near, distance = near, normal = t.TransformDirection (n), collider = b };
+			hit = new RaycastHit { point = origin + d * near, distance = near, collider = b };
 			return true;
 		}
 	}

@@ -10,9 +10,7 @@ namespace Heyzap {
 		static AdDisplayListener listener;
 
 		public static void Fetch () { }
-		public static void Fetch (string tag) { }
 		public static bool IsAvailable () => available > 0;
-		public static bool IsAvailable (string tag) => available > 0;
 		public static void SetDisplayListener (AdDisplayListener listener) { HZIncentivizedAd.listener = listener; }
 		public static void Show () {
 			if (available <= 0) {
@@ -30,32 +28,27 @@ namespace Heyzap {
 
 namespace GameAnalyticsSDK {
 
-	public enum GAProgressionStatus { Undefined = 0, Start = 1, Complete = 2, Fail = 3 }
+	public enum GAProgressionStatus { Complete = 2 }
 
 	public class GameAnalytics {
-		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01) { }
-		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01, string progression02) { }
 		public static void NewProgressionEvent (GAProgressionStatus progressionStatus, string progression01, string progression02, string progression03) { }
 	}
 }
 
 namespace UnityEngine.Analytics {
 
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+	public enum AnalyticsResult { Ok }
 
 	public static class AnalyticsEvent {
 		public static AnalyticsResult AdComplete (bool rewarded, string network = null, string placementId = null, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
 		public static AnalyticsResult AdOffer (bool rewarded, string network = null, string placementId = null, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
 		public static AnalyticsResult LevelSkip (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
-		public static AnalyticsResult LevelStart (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
-		public static AnalyticsResult LevelComplete (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
-		public static AnalyticsResult LevelFail (int levelIndex, IDictionary<string, object> eventData = null) => AnalyticsResult.Ok;
 	}
 }
 
 public class IosTapticFeedback {
-	public enum NotificationFeedback { Success, Warning, Error }
-	public enum ImpactFeedback { Light, Medium, Heavy }
+	public enum NotificationFeedback { Success = 0, Error = 2 }
+	public enum ImpactFeedback { }
 	public static void Notification (NotificationFeedback type) { }
 	public static void Impact (ImpactFeedback type) { }
 }
