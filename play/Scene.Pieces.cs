@@ -114,7 +114,8 @@ namespace Play {
 			pressurePlate.type = Platform.Type.PressurePlate;
 			Ground (plate.transform, 6, 36, 0);
 			Gate behind = GateAt (plate.transform, 2, 0, true), ahead = GateAt (plate.transform, 14, 0, false);
-			SpikePlatform trap = SpikesAt (plate.transform, 60, 0);
+			SpikePlatform trap = SpikesAt (plate.transform, 50, 0);
+			trap.activated = false;
 			trap.gameObject.AddComponent<Trap> ().activated = false;
 			Block moved = BlockOf<Block> ("MovingBlock", plate.transform, 20, 22, 6, 2);
 			moved.startMove = true;

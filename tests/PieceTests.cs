@@ -78,21 +78,24 @@ namespace Tests {
 
 		[Fact]
 		public void PressurePlateWorksGatesAndBlocks () {
-			Session game = Game.Start ("--level", "7", "--click", "play@1");
+			Session game = Game.Start ("--level", "7", "--click", "play@1", "--click", "revive-cancel@9");
 			game.RunUntil (3.2f);
-			foreach (string line in new[] { "PressurePlate x=5: pressed", "Gate x=2: closed", "Gate x=14: open", "Block x=21: moving" })
+			foreach (string line in new[] { "PressurePlate x=5: pressed", "Gate x=2: closed", "Gate x=14: open", "Block x=21: moving", "SpikePlatform x=50: spikes down" })
 				Assert.True (game.Printed (line), line);
 			Assert.True (Object.FindObjectOfType<Trap> ().activated);
 			Assert.False (game.Printed ("Block x=38: moving"), "the sliding block waits for the player");
-			game.RunUntil (8);
+			game.RunUntil (7);
 			Assert.True (game.Printed ("Block x=38: moving"));
-			Assert.Equal (0, The.player.transform.position.y, 2);
-			Assert.Equal (54.9f, The.player.transform.position.x, 1);
-			Assert.Equal (Pawn.State.Standing, The.player.state);
-			The.gameLogic.CancelRevive ();
-			game.RunUntil (8.1f);
+			Assert.Equal (Pawn.DeathType.Spikes, The.player.deathType);
+			game.RunUntil (9.1f);
 			Assert.False (Object.FindObjectOfType<PressurePlate> ().pressed);
-			Assert.False (Object.FindObjectOfType<Trap> ().activated);
+			Assert.False (Object.FindObjectOfType<SpikePlatform> ().activated);
+
+			// A closed gate blocks: in Boy mode, back from the plate to the gate it closed
+			game = Game.Start ("--controls", "boy", "--level", "7", "--click", "play@1", "--hold", "right:1.5-2.1", "--hold", "left:2.5-5");
+			game.RunUntil (5);
+			Assert.True (Object.FindObjectOfType<PressurePlate> ().pressed);
+			Assert.Equal (3.1f, The.player.transform.position.x, 1);
 		}
 	}
 }
