@@ -17,6 +17,7 @@ namespace Play {
 			BodySkin skin = go.AddComponent<BodySkin> ();
 			skin.type = type;
 			skin.priority = priority;
+			skin.icon = new Sprite ();
 			New ("Mesh", go.transform).AddComponent<SkinnedMeshRenderer> ();
 			return skin;
 		}
@@ -36,6 +37,7 @@ namespace Play {
 			GameObject go = NewPrefab (name);
 			Weapon weapon = go.AddComponent<Weapon> ();
 			weapon.type = SkinElement.Type.Weapon;
+			weapon.icon = new Sprite ();
 			weapon.body = go.AddComponent<Rigidbody> ();
 			weapon.body.isKinematic = true;
 			weapon.trail = New ("Trail", go.transform).AddComponent<WeaponTrail> ();

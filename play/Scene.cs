@@ -159,6 +159,7 @@ namespace Play {
 				}
 				environment.ambiance = new AudioClip ();
 				EnvPalette palette = Asset<EnvPalette> (name + " palette");
+				palette.material = new Material ();
 				palette.backgroundColor = Color.white * 0.2f;
 				palette.useGradient = name == "Palace";
 				FullEnvironment full = Asset<FullEnvironment> (name);

@@ -164,7 +164,7 @@ public class GameLogic : MonoBehaviour {
 		}
 		currentPattern = levelPatterns [0];
 
-		tilePieces = levelHolder.GetComponentsInChildren<TilePiece> (true);
+		tilePieces = levelHolder.GetComponentsInChildren<TilePiece> ();
 		foreach (TilePiece piece in tilePieces)
 			piece.Setup ();
 		foreach (TilePiece piece in tilePieces)
