@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace Play {
@@ -89,16 +88,6 @@ namespace Play {
 		}
 
 		static void BuildingLevels (List<Level> levels, FullEnvironment[] environments) {
-			// Each environment's meshes are named after it, so that what took them can tell
-			foreach (FullEnvironment full in environments)
-				foreach (FieldInfo field in typeof (Environment).GetFields ()) {
-					Mesh mesh = new Mesh { name = full.name + " " + field.Name };
-					if (field.FieldType == typeof (Mesh[]))
-						field.SetValue (full.environment, new Mesh[] { mesh });
-					else if (field.FieldType == typeof (Mesh))
-						field.SetValue (full.environment, mesh);
-				}
-
 			levels.Add (NewLevel ("Tutorial", environments [0], new string[] { "Tutorial" }, "End"));
 			levels.Add (NewLevel ("Potions", environments [3], new string[] { "Puzzle", "Puzzle", "Potion" }, "End"));
 			Level building = NewLevel ("Building", environments [1], new string[] { "Extending", "Variable", "Props" }, "End");

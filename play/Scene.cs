@@ -151,11 +151,13 @@ namespace Play {
 			List<FullEnvironment> result = new List<FullEnvironment> ();
 			foreach (string name in environmentNames) {
 				Environment environment = Asset<Environment> (name);
+				// Blank meshes named after their environment, so that what took them can tell
 				foreach (FieldInfo field in typeof (Environment).GetFields ()) {
+					Mesh mesh = new Mesh { name = name + " " + field.Name };
 					if (field.FieldType == typeof (Mesh[]))
-						field.SetValue (environment, new Mesh[] { blankMesh });
+						field.SetValue (environment, new Mesh[] { mesh });
 					else if (field.FieldType == typeof (Mesh))
-						field.SetValue (environment, blankMesh);
+						field.SetValue (environment, mesh);
 				}
 				environment.ambiance = new AudioClip ();
 				EnvPalette palette = Asset<EnvPalette> (name + " palette");
