@@ -11,6 +11,8 @@ namespace Play {
 		static readonly string[] headNames = { "Turban", "Helmet", "Crown" };
 		static readonly string[] torsoNames = { "Vest", "Armour", "Robe" };
 		static readonly string[] legNames = { "Trousers", "Greaves", "Sandals" };
+		static readonly string[] weaponNames = { "Sword", "Axe" };
+		static readonly SkinElement.Type[] pageTypes = { SkinElement.Type.Head, SkinElement.Type.Torso, SkinElement.Type.Legs, SkinElement.Type.Weapon };
 
 		static BodySkin SkinPrefab (string name, SkinElement.Type type, SkinElement.Priority priority) {
 			GameObject go = NewPrefab (name);
@@ -141,7 +143,7 @@ namespace Play {
 			shop.gemSpawnerBox = Rect ("GemSpawner", t);
 			shop.getGemsAmountText = Rect ("Amount", shop.getGemsButton.transform).gameObject.AddComponent<Text> ();
 			List<ShopPageButton> pages = new List<ShopPageButton> ();
-			foreach (SkinElement.Type type in new SkinElement.Type[] { SkinElement.Type.Head, SkinElement.Type.Torso, SkinElement.Type.Legs, SkinElement.Type.Weapon }) {
+			foreach (SkinElement.Type type in pageTypes) {
 				ShopPageButton page = Rect (type + "Page", t).gameObject.AddComponent<ShopPageButton> ();
 				page.type = type;
 				page.activeGraphics = Rect ("Active", page.transform).gameObject;
@@ -177,34 +179,55 @@ namespace Play {
 			return screen;
 		}
 
-		/// <summary> The UI callbacks that the start's timed clicks reach, as the scene's buttons would. </summary>
-		public static void Click (string name) {
+		static readonly string[] buttons = { "play", "shop", "shop-close", "shop-random", "shop-gems", "revive-potion", "revive-ad", "revive-buy", "revive-cancel" };
+
+		/// <summary> Whether the scene has a button that the start can click by that name: one of buttons, page-TYPE or slot-SKIN. </summary>
+		public static bool HasButton (string name) {
+			List<string> names = new List<string> (buttons);
+			foreach (SkinElement.Type type in pageTypes)
+				names.Add ("page-" + type);
+			foreach (string[] skins in new string[][] { headNames, torsoNames, legNames, weaponNames })
+				foreach (string skin in skins)
+					names.Add ("slot-" + skin);
+			return names.Contains (name);
+		}
+
+		/// <summary> Presses a button as a tap would, so only while the scene shows it; false where it isn't shown, and nothing happens. </summary>
+		public static bool Click (string name) {
 			ShopMenu shop = The.gameUI.shopMenu;
 			ReviveScreen revive = The.gameUI.reviveScreen;
+			bool mainMenu = The.gameLogic.mode == GameMode.MainMenu && !The.gameUI.shopOpen;
 			switch (name) {
-			case "play": The.gameLogic.Play (); break;
-			case "shop": The.gameUI.ShopButton (); break;
-			case "shop-close": shop.Cancel (); break;
-			case "shop-random": shop.RandomButton (); break;
-			case "shop-gems": shop.GetGemsForAdButton (); break;
-			case "revive-potion": revive.UseRevivePotion (); break;
-			case "revive-ad": revive.AdButton (); break;
-			case "revive-buy": revive.BuyButton (); break;
-			case "revive-cancel": revive.Cancel (); break;
-			default:
-				// page-Head, page-Torso, page-Legs, page-Weapon; slot-NAME
-				if (name.StartsWith ("page-")) {
-					foreach (ShopPageButton page in shop.pageButtons)
-						if ("page-" + page.type == name)
-							page.Select ();
-				} else if (name.StartsWith ("slot-")) {
-					foreach (ShopSlot slot in shop.skinSlots)
-						if (slot && "slot-" + slot.name == name)
-							slot.Select ();
-				} else
-					throw new System.ArgumentException ("unknown click " + name);
-				break;
+			case "play": return Press (mainMenu, The.gameLogic.Play);
+			case "shop": return Press (mainMenu, The.gameUI.ShopButton);
+			case "shop-close": return Press (The.gameUI.shopOpen, shop.Cancel);
+			case "shop-random": return Press (Shown (shop.randomButton), shop.RandomButton);
+			case "shop-gems": return Press (Shown (shop.getGemsButton), shop.GetGemsForAdButton);
+			case "revive-potion": return Press (Shown (revive.potionReviveButton), revive.UseRevivePotion);
+			case "revive-ad": return Press (Shown (revive.adReviveButton), revive.AdButton);
+			case "revive-buy": return Press (Shown (revive.buyReviveButton), revive.BuyButton);
+			case "revive-cancel": return Press (revive.gameObject.activeSelf, revive.Cancel);
 			}
+			// page-Head, page-Torso, page-Legs, page-Weapon; slot-NAME
+			foreach (ShopPageButton page in shop.pageButtons)
+				if ("page-" + page.type == name)
+					return Press (Shown (page), page.Select);
+			foreach (ShopSlot slot in shop.skinSlots)
+				if (slot && "slot-" + slot.name == name)
+					return Press (Shown (slot), slot.Select);
+			return false;
+		}
+
+		/// <summary> Active in the scene, and a UI button only while interactable. </summary>
+		static bool Shown (Component button) {
+			Selectable selectable = button as Selectable;
+			return button.gameObject.activeInHierarchy && (!selectable || selectable.interactable);
+		}
+
+		static bool Press (bool shown, System.Action onClick) {
+			if (shown)
+				onClick ();
+			return shown;
 		}
 	}
 }

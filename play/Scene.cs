@@ -121,7 +121,7 @@ namespace Play {
 			resources.prefabs.crumblingPlatform = CrumblingAt (NewPrefab ("CrumblingPlatform").transform, 0, 0);
 			resources.prefabs.spikePlatform = SpikesAt (NewPrefab ("SpikePlatform").transform, 0, 0);
 			resources.prefabs.uiPawnDummy = DummyPrefab ();
-			resources.weapons = new Weapon[] { WeaponPrefab ("Sword"), WeaponPrefab ("Axe") };
+			resources.weapons = System.Array.ConvertAll (weaponNames, WeaponPrefab);
 			resources.skinElemnets = BuildSkins ();
 			return resources;
 		}

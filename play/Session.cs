@@ -60,8 +60,8 @@ namespace Play {
 			foreach (Click click in clicks) {
 				if (!click.done && now >= click.at) {
 					click.done = true;
-					print (Stamp () + "click " + click.name);
-					Scene.Click (click.name);
+					bool shown = Scene.Click (click.name);
+					print (Stamp () + "click " + click.name + (shown ? "" : ": the button isn't shown, nothing happens"));
 				}
 			}
 			Host.Frame ();
@@ -183,17 +183,19 @@ namespace Play {
 				case "--hold": {
 						// key:from-to, e.g. up:3.2-3.4
 						string[] parts = value.Split (':', '-');
-						session.holds.Add (new Hold { key = parts [0], from = Number (parts [1]), to = Number (parts [2]) });
+						session.holds.Add (new Hold { key = Key (parts [0]), from = Number (parts [1]), to = Number (parts [2]) });
 						break;
 					}
 				case "--tap": {
 						// key@time: held for a tenth of a second
 						string[] parts = value.Split ('@');
-						session.holds.Add (new Hold { key = parts [0], from = Number (parts [1]), to = Number (parts [1]) + 0.1f });
+						session.holds.Add (new Hold { key = Key (parts [0]), from = Number (parts [1]), to = Number (parts [1]) + 0.1f });
 						break;
 					}
 				case "--click": {
 						string[] parts = value.Split ('@');
+						if (!Scene.HasButton (parts [0]))
+							throw new ArgumentException ("unknown click " + parts [0]);
 						session.clicks.Add (new Click { name = parts [0], at = Number (parts [1]) });
 						break;
 					}
@@ -203,6 +205,12 @@ namespace Play {
 				i++;
 			}
 			return session;
+		}
+
+		static string Key (string key) {
+			if (key != "mouse" && !keys.ContainsKey (key))
+				throw new ArgumentException ("unknown key " + key);
+			return key;
 		}
 
 		static float Number (string text) {

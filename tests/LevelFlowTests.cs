@@ -40,6 +40,16 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheStartRefusesUnknownNamesAndClicksOnlyWhatIsShown () {
+			Assert.Throws<System.ArgumentException> (() => Session.Parse (new[] { "--click", "nothing@1" }));
+			Assert.Throws<System.ArgumentException> (() => Session.Parse (new[] { "--tap", "q@1" }));
+			Session game = Game.Start ("--level", "1", "--click", "play@1", "--click", "revive-cancel@3");
+			game.RunUntil (3.5f);
+			Assert.True (game.Printed ("click revive-cancel: the button isn't shown"));
+			Assert.True (The.player.transform.position.x > 10, "the level was not restarted");
+		}
+
+		[Fact]
 		public void SettingLevelCurrentBuildsThatLevel () {
 			Session game = Game.Start ("--level", "1");
 			game.RunUntil (0.5f);

@@ -50,6 +50,15 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheHiddenPotionButtonGivesNoRevive () {
+			Session game = Die ("--click", "revive-potion@7");
+			game.RunUntil (10.5f);
+			Assert.True (game.Printed ("click revive-potion: the button isn't shown"));
+			Assert.False (The.player.alive);
+			Assert.Equal (0, Var.revivePotionCount);
+		}
+
+		[Fact]
 		public void CancelRestartsTheLevel () {
 			Session game = Die ("--click", "revive-cancel@7");
 			game.RunUntil (7.5f);
@@ -81,6 +90,7 @@ namespace Tests {
 
 			game = Die ();
 			Heyzap.HZIncentivizedAd.MakeAvailableForTest ();
+			The.gameUI.reviveScreen.Refresh ();
 			Scene.Click ("revive-ad");
 			game.RunUntil (8.5f);
 			Assert.True (The.player.alive);
@@ -93,7 +103,8 @@ namespace Tests {
 			Session game = Die ();
 			Application.internetReachability = NetworkReachability.NotReachable;
 			Heyzap.HZIncentivizedAd.MakeAvailableForTest ();
-			Scene.Click ("revive-ad");
+			The.gameUI.reviveScreen.Refresh ();
+			Assert.True (Scene.Click ("revive-ad"));
 			game.RunUntil (8);
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Assert.False (The.player.alive);

@@ -61,6 +61,15 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheGreyedRandomButtonTakesNoGems () {
+			Session game = Shop ("int score 5000\n", "shop-random@2", "shop-random@3", "shop-random@4");
+			game.RunUntil (4.5f);
+			Assert.False (The.gameUI.shopMenu.randomButton.interactable);
+			Assert.Equal (4750, Var.score);
+			Assert.True (game.Printed ("click shop-random: the button isn't shown"));
+		}
+
+		[Fact]
 		public void UnlockedSlotsPutTheirElementOnAndLockedOnesDoNot () {
 			Session game = Shop ("string unlockedTorsoSkins Robe\nstring unlockedWeapons Axe\n", "page-Torso@2", "slot-Armour@2.5", "slot-Robe@3", "page-Weapon@4", "slot-Axe@5");
 			game.RunUntil (2.8f);
