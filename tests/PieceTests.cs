@@ -16,6 +16,11 @@ namespace Tests {
 			Assert.Equal (3.5f, The.player.transform.position.y, 2);
 			game.RunUntil (6.5f);
 			Assert.Equal (7.5f, The.player.transform.position.y, 2);
+			// Off the edge, then landing as the pawn's physics lands it: no longer in the air
+			game.RunUntil (8.1f);
+			Assert.Equal (Pawn.State.InAir, The.player.state);
+			The.player.Land ();
+			Assert.Equal (Pawn.State.Running, The.player.state);
 			game.RunUntil (10.2f);
 			Assert.True (game.Printed ("ledge: grab Ledge JumpUp"));
 			game.RunUntil (12.5f);
@@ -96,6 +101,14 @@ namespace Tests {
 			game.RunUntil (5);
 			Assert.True (Object.FindObjectOfType<PressurePlate> ().pressed);
 			Assert.Equal (3.1f, The.player.transform.position.x, 1);
+
+			// A gate closed again before its opening is done stays shut
+			game = Game.Start ("--level", "7", "--click", "play@1");
+			game.RunUntil (1.7f);
+			Gate opening = System.Array.Find (Object.FindObjectsOfType<Gate> (), g => g.open);
+			opening.Close ();
+			game.RunUntil (2.5f);
+			Assert.True (opening.boxCollider.enabled);
 		}
 	}
 }

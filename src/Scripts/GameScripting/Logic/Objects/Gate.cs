@@ -56,7 +56,7 @@ public class Gate : Block
     IEnumerator OpeningSequence()
     {
         yield return new WaitForSeconds(0.5f);
-        boxCollider.enabled = false;
+        if (open) { boxCollider.enabled = false; }
     }
     public void Close(bool instant = false)
     {

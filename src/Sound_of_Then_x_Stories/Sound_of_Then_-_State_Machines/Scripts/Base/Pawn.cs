@@ -1174,6 +1174,9 @@ public class Pawn : PawnBase
         }
 
         animator.SetBool("Grounded", true);
+
+        if (The.gameLogic.mode == GameMode.Gameplay && state == State.InAir)
+            SwitchGroundState();
     }
 
     public virtual void SwitchGroundState()
