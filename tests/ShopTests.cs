@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -67,6 +68,16 @@ namespace Tests {
 			Assert.False (The.gameUI.shopMenu.randomButton.interactable);
 			Assert.Equal (4750, Var.score);
 			Assert.True (game.Printed ("click shop-random: the button isn't shown"));
+		}
+
+		[Fact]
+		public void AnEmptyPlaceInATierIsPassedOverByTheRandomButton () {
+			Session game = Shop ("int score 1000\n", "shop-random@2");
+			SkinTier tier = The.gameLogic.skinTiers [0];
+			tier.heads = new SkinElement[] { null }.Concat (tier.heads).ToArray ();
+			game.RunUntil (2.5f);
+			Assert.Equal (900, Var.score);
+			Assert.Single (Var.unlockedHeadSkins);
 		}
 
 		[Fact]

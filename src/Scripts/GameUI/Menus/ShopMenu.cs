@@ -206,7 +206,7 @@ public class ShopMenu : MenuScreen {
 			allUnlocked = false;
 		} else {
 			foreach (SkinElement element in elementCurrentPage) {
-				if (element.generalType != SkinElement.GeneralType.SkinElement)
+				if (element == null || element.generalType != SkinElement.GeneralType.SkinElement)
 					continue;
 				if (!unlockedList.Contains (element.name) && !element.alwaysUnlocked) {
 					allUnlocked = false;
@@ -334,7 +334,7 @@ public class ShopMenu : MenuScreen {
         List<string> possibleElements = new List<string> ();
 		List<string> highPriorityElements = new List<string> ();
 		foreach (SkinElement element in elementCurrentPage) {
-			if (!unlockedList.Contains (element.name) && !element.alwaysUnlocked && element.generalType == SkinElement.GeneralType.SkinElement) {
+			if (element != null && !unlockedList.Contains (element.name) && !element.alwaysUnlocked && element.generalType == SkinElement.GeneralType.SkinElement) {
 				possibleElements.Add (element.name);
 				if (element.priority == SkinElement.Priority.High)
 					highPriorityElements.Add (element.name);
