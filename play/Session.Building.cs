@@ -74,7 +74,7 @@ namespace Play {
 					Watch ("props in " + key, props);
 				Pattern.EnvironmentContent content = pattern.environmentContent;
 				if (content.dungeon || content.palace || content.ruins || content.temple)
-					Watch ("environment content in " + key, content.dungeon.activeSelf ? "Dungeon" : content.palace.activeSelf ? "Palace" : content.ruins.activeSelf ? "Ruins" : content.temple.activeSelf ? "Temple" : "none");
+					Watch ("environment content in " + key, content.dungeon && content.dungeon.activeSelf ? "Dungeon" : content.palace && content.palace.activeSelf ? "Palace" : content.ruins && content.ruins.activeSelf ? "Ruins" : content.temple && content.temple.activeSelf ? "Temple" : "none");
 				foreach (MeshFilter filter in pattern.GetComponentsInChildren<MeshFilter> (true))
 					if (filter.name.EndsWith ("Brick")) {
 						int count;

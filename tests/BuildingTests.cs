@@ -146,6 +146,12 @@ namespace Tests {
 			Goto ("Building");
 			Assert.Equal (5, PatternOf ("Variable").VariableDifficultyObjects.Count (o => o && o.GetComponent<CrumblingPlatform> ()));
 			Assert.Equal (0, PatternOf ("Variable").VariableHelpfulObjects.Count (o => o.activeSelf));
+
+			// Content for some environments only, the dungeon's left unassigned
+			The.gameLogic.GetPatternByName ("Props").environmentContent.dungeon = null;
+			Goto ("Building");
+			game.Frame ();
+			Assert.True (PatternOf ("Props").environmentContent.palace.activeSelf);
 		}
 
 		[Fact]
