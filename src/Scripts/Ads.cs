@@ -1,4 +1,5 @@
 using Heyzap;
+using UnityEngine.Analytics;
 
 public enum adType {
 	revive,
@@ -26,6 +27,7 @@ public static class Ads {
 			return;
 		switch (currentAdType) {
 		case adType.revive:
+			AnalyticsEvent.AdComplete (true, null, null, null);
 			ReviveScreen screen = The.gameUI.reviveScreen;
 			if (screen.type == ReviveScreen.Type.SkipLevel) {
 				screen.Close (false);

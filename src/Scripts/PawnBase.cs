@@ -139,7 +139,7 @@ public class PawnBase : MonoBehaviour
 		Audio.PlayClip(The.resources.sounds.drawSword, 1);
 		CreateWeaponInstance();
 		yield return new WaitForSeconds(0.1f);
-		weaponInstance.smoothRotation = true;
+		if (weaponInstance) weaponInstance.smoothRotation = true;
 	}
 	
 	IEnumerator HolsterWeaponSequence()

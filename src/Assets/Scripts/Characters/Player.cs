@@ -307,9 +307,13 @@ public class Player : Pawn {
 									switch (cb.type) {
 									case BoyControlButton.Type.Left:
 										pressingLeft = true;
+										pressingForwards |= direction == Direction.Left;
+										pressingBackwards |= direction == Direction.Right;
 										break;
 									case BoyControlButton.Type.Right:
 										pressingRight = true;
+										pressingForwards |= direction == Direction.Right;
+										pressingBackwards |= direction == Direction.Left;
 										break;
 									case BoyControlButton.Type.Jump:
 										pressingJump = true;
@@ -1194,6 +1198,7 @@ public class Player : Pawn {
 		foreach (ParticleSystem psys in jumpTrail.particleSystems) {
 			psys.Stop();
 		}
+		jumpTrail = null;
 	}
 
 	public override void Land () {

@@ -120,7 +120,6 @@ public class ReviveScreen : MenuScreen {
 			return;
 		used = true;
 
-		AnalyticsEvent.AdComplete (true, null, null, null);
 		if (reviveCoroutine != null)
 			StopCoroutine (reviveCoroutine);
 		

@@ -69,7 +69,7 @@ public class Block : TilePiece
         if (!Application.isPlaying && boxCollider)
         {
         }
-        else if (startMove && !moving)
+        else if (Application.isPlaying && startMove && !moving)
         {
             switch (startMoveActivation)
             {
