@@ -463,19 +463,19 @@ public class Pawn : PawnBase
                 }
 
 
-                foreach (Block fetched in The.gameLogic.blocks)
+                foreach (Block block in The.gameLogic.blocks)
                 {
-                    if (fetched == null || fetched.gameObject == null || fetched.boxCollider == null || (fetched.boxCollider && fetched.boxCollider.enabled == false))
+                    if (block == null || block.gameObject == null || block.boxCollider == null || (block.boxCollider && block.boxCollider.enabled == false))
                         continue;
 
-                    if (!fetched.gameObject.activeInHierarchy)
+                    if (!block.gameObject.activeInHierarchy)
                         continue;
 
-                    Vector3 blockPos = fetched.transform.position;
-                    Vector3 blockScale = fetched.boxCollider.size * 0.5f;
-                    blockScale.x *= fetched.transform.localScale.x;
-                    blockScale.y *= fetched.transform.localScale.y;
-                    blockScale.z *= fetched.transform.localScale.z;
+                    Vector3 blockPos = block.transform.position;
+                    Vector3 blockScale = block.boxCollider.size * 0.5f;
+                    blockScale.x *= block.transform.localScale.x;
+                    blockScale.y *= block.transform.localScale.y;
+                    blockScale.z *= block.transform.localScale.z;
 
                     float blockTop = blockPos.y + blockScale.y;
                     float blockBottom = blockPos.y - blockScale.y - 2.5f;
@@ -505,7 +505,7 @@ public class Pawn : PawnBase
                                         {
                                             if (grounded && state == State.Running && !locked)
                                             {
-                                                if (fetched is Gate || IsSolidInFront(0.8f) == false)
+                                                if (block is Gate || IsSolidInFront(0.8f) == false)
                                                 {
                                                     StopRunning();
                                                 }
@@ -528,7 +528,7 @@ public class Pawn : PawnBase
 
                                     if (transform.position.y < blockTop)
                                     {
-                                        if ((transform.position.y > blockTop - 1) && fetched.canLand)
+                                        if ((transform.position.y > blockTop - 1) && block.canLand)
                                         {
                                             if (velocity.y < 0)
                                             {
@@ -690,9 +690,9 @@ public class Pawn : PawnBase
 
                     if (The.world && The.world.palette)
                     {
-                        Color showC = The.world.palette.backgroundColor;
+                        Color shadowC = The.world.palette.backgroundColor;
                         float alpha = Mathf.Lerp(0.3f, 0f, shadowDistance);
-                        shadow.material.SetColor("_Color", new Color(showC.r, showC.g, showC.b, alpha));
+                        shadow.material.SetColor("_Color", new Color(shadowC.r, shadowC.g, shadowC.b, alpha));
                     }
                 }
                 else
