@@ -72,7 +72,7 @@ public class GameCamera : MonoBehaviour {
     }
     private void Update() {
         Vector2 newLensShift = Vector2.zero;
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
         const float portrait = 6f / 13f;
         const float landscape = 4f / 3f;
 

@@ -127,7 +127,7 @@ public class SpikePlatform : Platform {
 	}
 
 	private void SwitchToStaticModel () {
-		batchedModelObject = (GameObject) Instantiate (modelObject, modelObject.transform.position, modelObject.transform.rotation);
+		batchedModelObject = Instantiate (modelObject, modelObject.transform.position, modelObject.transform.rotation);
 		batchedModelObject.transform.SetParent (transform);
 		batchedModelObject.transform.localScale = modelObject.transform.localScale;
 		foreach (Transform child in batchedModelObject.transform) {

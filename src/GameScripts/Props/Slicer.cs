@@ -99,7 +99,7 @@ public class Slicer : Trap {
 			snd.source.minDistance = 10f;
 			snd.source.maxDistance = 20f;
 		}
-		var effect = (GameEffect) Instantiate (sliceEffect, sliceEffect.transform.position, sliceEffect.transform.rotation);
+		var effect = Instantiate (sliceEffect, sliceEffect.transform.position, sliceEffect.transform.rotation);
 		effect.transform.SetParent (transform);
 		effect.gameObject.SetActive (true);
 		StartCoroutine (SliceMoment ());

@@ -67,7 +67,7 @@ public class CrumblingPlatform : Platform
 					{
 						// Switch pressure plates
 						if (platform as PressurePlate != null)
-							((PressurePlate)platform).StepOn(null);
+							platform.StepOn(null);
 
 						// Makes crumbling platfoms crumble
 						if (platform as CrumblingPlatform != null)
